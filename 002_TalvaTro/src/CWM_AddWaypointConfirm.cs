@@ -1,0 +1,20 @@
+namespace TalvaTro
+{
+    public class CWM_AddWaypointConfirm : CWM_Confirm
+    {
+        public CWM_AddWaypointConfirm()
+            : base(983043u)
+        {
+        }
+
+        public CWM_AddWaypointConfirm(byte[] buffer, short length)
+            : base(983043u, buffer, length)
+        {
+        }
+
+        internal static char Ⴍ(string text, int index, int key1, int key2)
+        {
+            return text[index];
+        }
+    }
+}

@@ -1,0 +1,20 @@
+namespace TalvaTro
+{
+    public class CWM_GetSortedWaypointList : CWM_SequenceNumber
+    {
+        public CWM_GetSortedWaypointList()
+            : base(983296u)
+        {
+        }
+
+        public CWM_GetSortedWaypointList(byte[] buffer, short length)
+            : base(983296u, buffer, length)
+        {
+        }
+
+        internal static int Ⴓ(string text, int key1, int key2)
+        {
+            return text.Length;
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+
+namespace TalvaTro
+{
+    public class CWM_GetTotalNumberOfWaypointsConfirm : CWM_GetNumberOfItemsConfirm
+    {
+        public CWM_GetTotalNumberOfWaypointsConfirm()
+            : base(983049u)
+        {
+        }
+
+        public CWM_GetTotalNumberOfWaypointsConfirm(byte[] buffer, short length)
+            : base(983049u, buffer, length)
+        {
+        }
+
+        internal static TimeSpan Ⴐ(DateTime first, DateTime second, int key1, int key2)
+        {
+            return first - second;
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System.Net.NetworkInformation;
+
+namespace TalvaTro
+{
+    public class CWM_GetWaypointByGUIDConfirm : CWM_Confirm
+    {
+        public CWM_GetWaypointByGUIDConfirm()
+            : base(983046u)
+        {
+        }
+
+        public CWM_GetWaypointByGUIDConfirm(byte[] buffer, short length)
+            : base(983046u, buffer, length)
+        {
+        }
+
+        internal static OperationalStatus Ⴓ(NetworkInterface networkInterface, int key1, int key2)
+        {
+            return networkInterface.OperationalStatus;
+        }
+    }
+}

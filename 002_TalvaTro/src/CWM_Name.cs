@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+
+namespace TalvaTro
+{
+    public class CWM_Name : CWM_SequenceNumber
+    {
+        private byte[] m_name = new byte[17];
+
+        public CWM_Name(uint messageID, uint maxNameLength)
+            : base(messageID)
+        {
+            if (maxNameLength > 16)
+            {
+                throw new Exception("A Name cannot be greater than 16 chars");
+            }
+            m_name[0] = 0;
+        }
+
+        public CWM_Name(uint messageID, byte[] buffer, short length)
+            : base(messageID, buffer, length)
+        {
+            int num = length - 8;
+            num = ((num <= 16) ? num : 16);
+            RayExchange.Ⴄ(buffer, 8, m_name, 0, num, 512, 623);
+        }
+
+        public byte[] Name
+        {
+            get
+            {
+                return m_name;
+            }
+            set
+            {
+                if (value.Length > 16)
+                {
+                    throw new Exception("A Name cannot be greater than 16 chars");
+                }
+                Array.Copy(value, m_name, value.Length);
+            }
+        }
+
+        public byte[] Buffer()
+        {
+            MemoryStream memoryStream = new MemoryStream();
+            byte[] buffer = base.Buffer();
+            CWM_GetSortedGroupListConfirm.Ⴐ(memoryStream, buffer, 0, buffer.Length, 749, 749);
+            CWM_GetSortedGroupListConfirm.Ⴐ(memoryStream, m_name, 0, m_name.Length, 37, 37);
+            return memoryStream.ToArray();
+        }
+
+        public int Size()
+        {
+            int size = base.Size() + m_name.Length;
+            return size;
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using System.ComponentModel;
+
+namespace TalvaTro
+{
+	public class CWM_DeleteGroupConfirm : CWM_Confirm
+	{
+		public CWM_DeleteGroupConfirm() : base(983172u)
+		{
+		}
+		public CWM_DeleteGroupConfirm(byte[] buffer, short length) : base(983172u, buffer, length)
+		{
+		}
+		internal static string Concat(string first, string second, string third)
+		{
+			return first + second + third;
+		}
+		internal static bool IsWorkerBusy(BackgroundWorker worker)
+		{
+			return worker.IsBusy;
+		}
+	}
+}

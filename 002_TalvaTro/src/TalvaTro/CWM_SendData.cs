@@ -1,0 +1,100 @@
+using System;
+using System.IO;
+
+namespace TalvaTro
+{
+	public class CWM_SendData : CWM_SequenceNumber
+	{
+		private uint m_dataLength;
+		private uint m_maxDataLength;
+		private uint m_currentDataLength;
+		private byte[] m_data;
+
+		public CWM_SendData(uint dataLength) : base(983553u)
+		{
+			m_dataLength = 0u;
+			m_currentDataLength = 0u;
+			m_maxDataLength = dataLength;
+			m_data = new byte[(int)dataLength];
+		}
+		public CWM_SendData(byte[] buffer, short length) : base(983553u, buffer, length)
+		{
+			m_dataLength = CWM_FindByNameConfirm.Ⴃ(buffer, 8, 331, 271);
+			m_maxDataLength = m_dataLength;
+			long available = Math.Max(0L, Math.Min((long)length - 12L, (long)buffer.Length - 12L));
+			m_currentDataLength = (uint)Math.Min(available, (long)((ulong)m_dataLength));
+			m_data = new byte[(int)m_currentDataLength];
+			Array.Copy(buffer, 12L, m_data, 0L, (long)((ulong)m_currentDataLength));
+		}
+		public uint DataLength
+		{
+			get
+			{
+				uint result = m_dataLength;
+				return result;
+			}
+			set
+			{
+				m_dataLength = value;
+			}
+		}
+		public byte[] Buffer()
+		{
+			MemoryStream memoryStream = new MemoryStream();
+			byte[] array = base.Buffer();
+			CWM_GetSortedGroupListConfirm.WriteToStream(memoryStream, array, 0, array.Length);
+			CWM_GetSortedGroupListConfirm.WriteToStream(memoryStream, CWM_GetSortedGroupListConfirm.GetUInt32Bytes(m_currentDataLength), 0, 4);
+			memoryStream.Write(m_data, 0, (int)m_currentDataLength);
+			byte[] result = memoryStream.ToArray();
+			return result;
+		}
+
+		public byte[] GetData()
+		{
+			byte[] result = m_data;
+			return result;
+		}
+		public uint GetDataLength()
+		{
+			uint result = m_currentDataLength;
+			return result;
+		}
+		public bool AddData(byte[] data, uint dataLength)
+		{
+			bool flag;
+			if (m_data == null)
+			{
+				flag = true;
+			}
+			else
+			{
+				flag = !IsThereSpaceForMoreData(dataLength);
+			}
+			if (flag)
+			{
+				return false;
+			}
+			if ((ulong)m_currentDataLength + dataLength > (ulong)m_data.Length)
+			{
+				Array.Resize(ref m_data, (int)(m_currentDataLength + dataLength));
+			}
+			CWM_AddRouteConfirm.Ⴗ(data, 0, m_data, (int)m_currentDataLength, (int)dataLength, 345, 305);
+			m_currentDataLength += dataLength;
+			return true;
+		}
+		public bool IsThereSpaceForMoreData(uint dataLength)
+		{
+			bool result = m_currentDataLength + dataLength <= m_maxDataLength;
+			return result;
+		}
+		public void Clear()
+		{
+			m_currentDataLength = 0u;
+		}
+		public int Size()
+		{
+			int result = base.Size() + CWM_DeleteRouteConfirm.Ⴗ(m_currentDataLength, 41, 24);
+			return result;
+		}
+	}
+}

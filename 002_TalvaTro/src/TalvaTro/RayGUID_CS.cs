@@ -1,0 +1,31 @@
+using System;
+using System.Text;
+using RaytechLayer;
+
+
+namespace TalvaTro
+{
+    public struct CRayGUID
+    {
+        private ulong m_guid;
+
+        public ulong RayGUID
+        {
+            get
+            {
+                return m_guid;
+            }
+            set
+            {
+                m_guid = value;
+            }
+        }
+
+        public override string ToString()
+        {
+            string locString = BitConverter.ToString(BitConverter.GetBytes(m_guid), 1, 7);
+
+            return locString;
+        }
+    }
+}

@@ -1,0 +1,4 @@
+namespace CyvarioToGPX
+{
+	public delegate void WriterProgressEvent(int total, int done);
+}

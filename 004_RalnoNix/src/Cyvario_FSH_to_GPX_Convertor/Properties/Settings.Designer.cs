@@ -1,0 +1,25 @@
+namespace RalnoNix.Properties {
+    
+    
+    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "11.0.0.0")]
+    internal sealed class Settings : global::System.Configuration.ApplicationSettingsBase {
+        
+        private static Settings defaultInstance;
+
+        public Settings() {
+        }
+
+        [global::System.Security.SecuritySafeCritical]
+        static Settings() {
+            Resources.EnsureResolverRegistered();
+            defaultInstance = (Settings)App.SynchronizedSettings(new Settings(), 459, 414);
+        }
+
+        public static Settings Default {
+            get {
+                return defaultInstance;
+            }
+        }
+    }
+}
