@@ -13,7 +13,7 @@ namespace TalvaTro
 		/*  GetListOfRayObjects */
 		public uint GetSortedListOfRayObjects(CRayObjectType rayObjectType, uint sortType, uint maxCount, out ulong[] guidList)
 		{
-			uint errorCode = (uint)eWM_ErrorCode.ExchangeProtocolFailed;
+			uint errorCode = (uint)RayConst.E_RAY_FAIL;
 			guidList = null;
 			byte[] readBuf;
 
@@ -22,7 +22,7 @@ namespace TalvaTro
 			if (maxCount == 0)
 			{
 				uint totalErrorCode = GetTotalNumberOfRayObjects(rayObjectType, out int totalNo);
-				if ((totalErrorCode == (uint)eWM_ErrorCode.Success) && (totalNo > 0))
+				if ((totalErrorCode == (uint)RayConst.S_RAY_OK) && (totalNo > 0))
 					wmMaxCount = (uint)totalNo;
 			}
 
@@ -91,7 +91,7 @@ namespace TalvaTro
 				CWM_Confirm msgConfirm = new CWM_Confirm(waitFor, readBuf, (short)readByteCount);
 				if (msgConfirm.IsValid == false)
 					throw new Exception();
-				if (msgConfirm.ErrorCode != (uint)eWM_ErrorCode.Success)
+				if (msgConfirm.ErrorCode != (uint)RayConst.S_RAY_OK)
 				{
 					errorCode = msgConfirm.ErrorCode;
 					return errorCode;
@@ -109,7 +109,7 @@ namespace TalvaTro
 
 				// List of waypoints is actually distributed trough 1 CWM_SendData();
 				// This is necessary because total number of waypoints is not known
-				CWM_SendData msgSendData = new CWM_SendData((ushort)eWM_FLOB.SortedData);
+				CWM_SendData msgSendData = new CWM_SendData((ushort)RayExchange.MaxDataLen);
 
 				bool cwMessageEOSent = false;
 				bool errorOccural = false;
@@ -166,11 +166,11 @@ namespace TalvaTro
 				}
 
 				// We have correct data
-				errorCode = (uint)eWM_ErrorCode.Success;
+				errorCode = (uint)RayConst.S_RAY_OK;
 			}
 			catch
 			{
-				errorCode = (uint)eWM_ErrorCode.ExchangeProtocolFailed;
+				errorCode = (uint)RayConst.E_RAY_FAIL;
 			}
 
 			return errorCode;
@@ -184,13 +184,13 @@ namespace TalvaTro
 			switch (rayObjectType)
 			{
 				case CRayObjectType.Waypoint:
-					eWPMsg = (uint)eWM_Message.WM_WAYPOINT_GUID;
+					eWPMsg = (uint)RayConst.GET_WAYPOINT_BY_GUID;
 					break;
 				case CRayObjectType.Route:
-					eWPMsg = (uint)eWM_Message.WM_ROUTE_GUID;
+					eWPMsg = (uint)RayConst.GET_ROUTE_BY_GUID;
 					break;
 				case CRayObjectType.Group:
-					eWPMsg = (uint)eWM_Message.WM_GROUP_GUID;
+					eWPMsg = (uint)RayConst.GET_GROUP_BY_GUID;
 					break;
 				case CRayObjectType.Track:
 					break;
@@ -205,13 +205,13 @@ namespace TalvaTro
 			switch (rayObjectType)
 			{
 				case CRayObjectType.Waypoint:
-					eWPMsg = (uint)eWM_Message.WM_WAYPOINT_GUID_CONFIRM;
+					eWPMsg = (uint)RayConst.GET_WAYPOINT_BY_GUID_CONFIRM;
 					break;
 				case CRayObjectType.Route:
-					eWPMsg = (uint)eWM_Message.WM_ROUTE_GUID_CONFIRM;
+					eWPMsg = (uint)RayConst.GET_ROUTE_BY_GUID_CONFIRM;
 					break;
 				case CRayObjectType.Group:
-					eWPMsg = (uint)eWM_Message.WM_GROUP_GUID_CONFIRM;
+					eWPMsg = (uint)RayConst.GET_GROUP_BY_GUID_CONFIRM;
 					break;
 				case CRayObjectType.Track:
 					break;
@@ -224,7 +224,7 @@ namespace TalvaTro
 		// One waypoint or only name of the route, group
 		public uint GetRayObjectByGUID(ulong rayGUID, CRayObjectType rayObjectType, out CRayObject rayObject)
 		{
-			uint errorCode = (uint)eWM_ErrorCode.ExchangeProtocolFailed;
+			uint errorCode = (uint)RayConst.E_RAY_FAIL;
 			byte[] readBuf;
 			rayObject = null;
 
@@ -263,7 +263,7 @@ namespace TalvaTro
 				CWM_Confirm msgConfirm = new CWM_Confirm(waitFor, readBuf, (short)readByteCount);
 				if (msgConfirm.IsValid == false)
 					throw new Exception();
-				if (msgConfirm.ErrorCode != (uint)eWM_ErrorCode.Success)
+				if (msgConfirm.ErrorCode != (uint)RayConst.S_RAY_OK)
 				{
 					errorCode = msgConfirm.ErrorCode;
 					return errorCode;
@@ -281,7 +281,7 @@ namespace TalvaTro
 
 				// List of waypoints is actually distributed trough 1 CWM_SendData();
 				// This is necessary because total number of waypoints is not known
-				CWM_SendDataRayObject msgSendData = new CWM_SendDataRayObject((ushort)eWM_FLOB.SortedData);
+				CWM_SendDataRayObject msgSendData = new CWM_SendDataRayObject((ushort)RayExchange.MaxDataLen);
 
 				bool cwMessageEOSent = false;
 				bool errorOccural = false;
@@ -320,11 +320,11 @@ namespace TalvaTro
 					throw new Exception();
 
 				rayObject = msgSendData.GetRayObject(rayGUID, rayObjectType);
-				errorCode = (uint)eWM_ErrorCode.Success;
+				errorCode = (uint)RayConst.S_RAY_OK;
 			}
 			catch
 			{
-				errorCode = (uint)eWM_ErrorCode.ExchangeProtocolFailed;
+				errorCode = (uint)RayConst.E_RAY_FAIL;
 			}
 
 			return errorCode;
@@ -338,13 +338,13 @@ namespace TalvaTro
 			switch (rayObjectType)
 			{
 				case CRayObjectType.Waypoint:
-					eWPMsg = (uint)eWM_Message.WM_WAYPOINT_DELETE_GUID;
+					eWPMsg = (uint)RayConst.DELETE_WAYPOINT_BY_GUID;
 					break;
 				case CRayObjectType.Route:
-					eWPMsg = (uint)eWM_Message.WM_ROUTE_DELETE_GUID;
+					eWPMsg = (uint)RayConst.DELETE_ROUTE_BY_GUID;
 					break;
 				case CRayObjectType.Group:
-					eWPMsg = (uint)eWM_Message.WM_GROUP_DELETE_GUID;
+					eWPMsg = (uint)RayConst.DELETE_GROUP_BY_GUID;
 					break;
 				case CRayObjectType.Track:
 					break;

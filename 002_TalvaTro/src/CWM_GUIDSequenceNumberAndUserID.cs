@@ -1,3 +1,4 @@
+using System.Runtime.InteropServices;
 using System;
 using System.IO;
 using System.Net.NetworkInformation;
@@ -20,7 +21,7 @@ namespace TalvaTro
         public CWM_GUIDSequenceNumberAndUserID(uint messageID, byte[] buffer, short length)
             : base(messageID, buffer, length)
         {
-            m_userid = CWM_FindByNameConfirm.Ⴃ(buffer, 8, 987, 927);
+            m_userid = BitConverter.ToUInt32(buffer, 8);
             m_guid = BitConverter.ToUInt64(buffer, 12);
         }
 
@@ -57,15 +58,15 @@ namespace TalvaTro
         {
             MemoryStream memoryStream = new MemoryStream();
             byte[] buffer = base.Buffer();
-            CWM_GetSortedGroupListConfirm.Ⴐ(memoryStream, buffer, 0, buffer.Length, 786, 786);
-            CWM_GetSortedGroupListConfirm.Ⴐ(memoryStream, CWM_GetSortedGroupListConfirm.Ⴗ(m_userid, 650, 650), 0, 4, 2, 2);
-            memoryStream.Write(CWM_FindGroupByName.Ⴗ(m_guid, 116, 72), 0, 8);
+            memoryStream.Write(buffer, 0, buffer.Length);
+            memoryStream.Write(BitConverter.GetBytes(m_userid), 0, 4);
+            memoryStream.Write(BitConverter.GetBytes(m_guid), 0, 8);
             return memoryStream.ToArray();
         }
 
         public int Size()
         {
-            int size = base.Size() + CWM_DeleteRouteConfirm.Ⴗ(m_userid, 59, 10) + CWM_DeleteRouteConfirm.Ⴗ(m_guid, 719, 766);
+            int size = base.Size() + Marshal.SizeOf(m_userid) + Marshal.SizeOf(m_guid);
             return size;
         }
     }

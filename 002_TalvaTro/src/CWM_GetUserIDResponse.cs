@@ -1,3 +1,5 @@
+using System;
+using System.Runtime.InteropServices;
 using System.IO;
 
 namespace TalvaTro
@@ -15,7 +17,7 @@ namespace TalvaTro
         public CWM_GetUserIDResponse(byte[] buffer, short length)
             : base(983216u, buffer, length)
         {
-            m_userid = CWM_FindByNameConfirm.Ⴃ(buffer, 8, 331, 271);
+            m_userid = BitConverter.ToUInt32(buffer, 8);
         }
 
         public uint UserID
@@ -34,14 +36,14 @@ namespace TalvaTro
         {
             MemoryStream memoryStream = new MemoryStream();
             byte[] buffer = base.Buffer();
-            CWM_GetSortedGroupListConfirm.Ⴐ(memoryStream, buffer, 0, buffer.Length, 474, 474);
-            CWM_GetSortedGroupListConfirm.Ⴐ(memoryStream, CWM_GetSortedGroupListConfirm.Ⴗ(m_userid, 838, 838), 0, 4, 427, 427);
+            memoryStream.Write(buffer, 0, buffer.Length);
+            memoryStream.Write(BitConverter.GetBytes(m_userid), 0, 4);
             return memoryStream.ToArray();
         }
 
         public int Size()
         {
-            int size = base.Size() + CWM_DeleteRouteConfirm.Ⴗ(m_userid, 345, 360);
+            int size = base.Size() + Marshal.SizeOf(m_userid);
             return size;
         }
     }

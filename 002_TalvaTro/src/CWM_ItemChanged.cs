@@ -1,3 +1,5 @@
+using System;
+using System.Runtime.InteropServices;
 using System.IO;
 using System.Net.NetworkInformation;
 
@@ -16,7 +18,7 @@ namespace TalvaTro
         public CWM_ItemChanged(uint messageID, byte[] buffer, short length)
             : base(messageID, buffer, length)
         {
-            m_changeState = CWM_FindByNameConfirm.Ⴃ(buffer, 12, 331, 271);
+            m_changeState = BitConverter.ToUInt32(buffer, 12);
         }
 
         internal static NetworkInterface[] Ⴀ(int key1, int key2)
@@ -40,14 +42,14 @@ namespace TalvaTro
         {
             MemoryStream memoryStream = new MemoryStream();
             byte[] buffer = base.Buffer();
-            CWM_GetSortedGroupListConfirm.Ⴐ(memoryStream, buffer, 0, buffer.Length, 474, 474);
-            CWM_GetSortedGroupListConfirm.Ⴐ(memoryStream, CWM_GetSortedGroupListConfirm.Ⴗ(m_changeState, 838, 838), 0, 4, 427, 427);
+            memoryStream.Write(buffer, 0, buffer.Length);
+            memoryStream.Write(BitConverter.GetBytes(m_changeState), 0, 4);
             return memoryStream.ToArray();
         }
 
         public int Size()
         {
-            int size = base.Size() + CWM_DeleteRouteConfirm.Ⴗ(m_changeState, 345, 360);
+            int size = base.Size() + Marshal.SizeOf(m_changeState);
             return size;
         }
     }

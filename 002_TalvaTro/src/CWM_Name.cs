@@ -22,7 +22,7 @@ namespace TalvaTro
         {
             int num = length - 8;
             num = ((num <= 16) ? num : 16);
-            RayExchange.Ⴄ(buffer, 8, m_name, 0, num, 512, 623);
+            Array.Copy(buffer, 8, m_name, 0, num);
         }
 
         public byte[] Name
@@ -45,8 +45,8 @@ namespace TalvaTro
         {
             MemoryStream memoryStream = new MemoryStream();
             byte[] buffer = base.Buffer();
-            CWM_GetSortedGroupListConfirm.Ⴐ(memoryStream, buffer, 0, buffer.Length, 749, 749);
-            CWM_GetSortedGroupListConfirm.Ⴐ(memoryStream, m_name, 0, m_name.Length, 37, 37);
+            memoryStream.Write(buffer, 0, buffer.Length);
+            memoryStream.Write(m_name, 0, m_name.Length);
             return memoryStream.ToArray();
         }
 

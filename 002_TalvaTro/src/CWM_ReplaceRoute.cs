@@ -1,3 +1,5 @@
+using System;
+using System.Runtime.InteropServices;
 using System.IO;
 
 namespace TalvaTro
@@ -14,7 +16,7 @@ namespace TalvaTro
         public CWM_ReplaceRoute(byte[] buffer, short length)
             : base(983375u, buffer, length)
         {
-            m_routeGUIDToReplace = CWM_GetUserID.Ⴗ(buffer, 16, 331, 282);
+            m_routeGUIDToReplace = BitConverter.ToUInt64(buffer, 16);
         }
 
         public ulong RouteGUIDToReplace
@@ -33,14 +35,14 @@ namespace TalvaTro
         {
             MemoryStream memoryStream = new MemoryStream();
             byte[] buffer = base.Buffer();
-            CWM_GetSortedGroupListConfirm.Ⴐ(memoryStream, buffer, 0, buffer.Length, 474, 474);
-            CWM_GetSortedGroupListConfirm.Ⴐ(memoryStream, CWM_FindGroupByName.Ⴗ(m_routeGUIDToReplace, 838, 890), 0, 8, 427, 427);
+            memoryStream.Write(buffer, 0, buffer.Length);
+            memoryStream.Write(BitConverter.GetBytes(m_routeGUIDToReplace), 0, 8);
             return memoryStream.ToArray();
         }
 
         public int Size()
         {
-            int size = base.Size() + CWM_DeleteRouteConfirm.Ⴗ(m_routeGUIDToReplace, 345, 360);
+            int size = base.Size() + Marshal.SizeOf(m_routeGUIDToReplace);
             return size;
         }
     }

@@ -17,7 +17,7 @@ namespace TalvaTro
         public CWM_StartTransaction(byte[] buffer, short length)
             : base(983552u, buffer, length)
         {
-            m_flob = CWM_FindByNameConfirm.Ⴃ(buffer, 16, 331, 271);
+            m_flob = BitConverter.ToUInt32(buffer, 16);
         }
 
         internal static ulong Ⴄ(string text, NumberStyles styles, int key1, int key2)
@@ -51,14 +51,14 @@ namespace TalvaTro
         {
             MemoryStream memoryStream = new MemoryStream();
             byte[] buffer = base.Buffer();
-            CWM_GetSortedGroupListConfirm.Ⴐ(memoryStream, buffer, 0, buffer.Length, 474, 474);
-            CWM_GetSortedGroupListConfirm.Ⴐ(memoryStream, CWM_GetSortedGroupListConfirm.Ⴗ(m_flob, 838, 838), 0, 4, 427, 427);
+            memoryStream.Write(buffer, 0, buffer.Length);
+            memoryStream.Write(BitConverter.GetBytes(m_flob), 0, 4);
             return memoryStream.ToArray();
         }
 
         public int Size()
         {
-            int size = base.Size() + CWM_DeleteRouteConfirm.Ⴗ(m_flob, 345, 360);
+            int size = base.Size() + Marshal.SizeOf(m_flob);
             return size;
         }
     }

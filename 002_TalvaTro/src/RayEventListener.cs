@@ -95,6 +95,73 @@ namespace TalvaTro
         }
 
         /// <summary>
+        /// Starts reading the messages of the connected CWM service.
+        /// </summary>
+        /// <returns><c>true</c> if the listener could not be started; otherwise, <c>false</c>.</returns>
+        public bool CreateEventWaypoint()
+        {
+            if (this.m_rayClient == null || !this.m_rayClient.Connected)
+            {
+                return true;
+            }
+            if (!this.IsBusy)
+            {
+                this.RunWorkerAsync();
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Asks the CWM service for the total number of routes and takes its confirm from the incoming messages queue.
+        /// </summary>
+        /// <returns>Total number of routes, or -1 if no valid confirm came in time.</returns>
+        public int GetTotalNumberOfRoutes()
+        {
+            CWM_GetTotalNumberOfRoutes request = new CWM_GetTotalNumberOfRoutes();
+            request.SequenceNumber = RayUtils.GetNextSequenceNumber();
+            byte[] buffer = request.Buffer();
+            this.m_rayClient.Send(BitConverter.GetBytes((ushort)buffer.Length));
+            this.m_rayClient.Send(buffer);
+            int startTime = Environment.TickCount;
+            while (Environment.TickCount < startTime + this.m_ReceiveTimeout)
+            {
+                lock (this.m_locker)
+                {
+                    if (this.m_messageQue.Count > 0)
+                    {
+                        CWM_ReceivedFrame frame = this.m_messageQue.Dequeue();
+                        CWM_GetNumberOfItemsConfirm confirm = new CWM_GetNumberOfItemsConfirm(RayConst.GET_TOTAL_NUMBER_OF_ROUTES_CONFIRM, frame.GetData(), (short)frame.GetDataLength());
+                        return confirm.IsValid ? (int)confirm.NumberOfItems : -1;
+                    }
+                }
+                Thread.Sleep(1);
+            }
+            return -1;
+        }
+
+        /// <summary>
+        /// Stops reading the messages and closes the TCP connection to the CWM service.
+        /// </summary>
+        public void Close()
+        {
+            if (this.IsBusy)
+            {
+                this.CancelAsync();
+            }
+            Socket client = this.m_rayClient;
+            this.m_rayClient = null;
+            this.m_isReady = false;
+            if (client != null)
+            {
+                if (client.Connected)
+                {
+                    client.Shutdown(SocketShutdown.Both);
+                }
+                client.Close();
+            }
+        }
+
+        /// <summary>
         /// Receives the specified amount of bytes from the received socket.
         /// </summary>
         /// <param name="socket">Receive from socket</param>

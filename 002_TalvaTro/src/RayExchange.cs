@@ -18,7 +18,7 @@ namespace TalvaTro
             if (e.UserState != null && e.UserState is CWM_ReceivedFrame)
                 fs = (CWM_ReceivedFrame)e.UserState;
 
-            CEventStruct arg = new CEventStruct(CEventType.Unknown, CEventCode.Unknown, 0);
+            CEventStruct arg = new CEventStruct(CEventType.Unknown, CEventCode.Unknown, 0, string.Empty);
             if (fs != null)
             {
                 UInt32 msgId = fs.MessageId;
@@ -142,9 +142,9 @@ namespace TalvaTro
                 arg = new CEventStruct(evt, evc, guid, name);
             }
 
-            if (ac != null)
+            if (OnRayEventNotification != null)
             {
-                ac(arg);
+                OnRayEventNotification(arg);
             }
 
             switch (arg.EventType)
@@ -163,17 +163,6 @@ namespace TalvaTro
             }
         }
 
-        enum WaitForResponseResult
-        {
-            Unknown = 0,
-            Success = 1,
-            //wrong messageID
-            WrongMessageId = 2,
-            //wrong response sequence number
-            WrongSequenceNumber = 4,
-            //time out while waiting for response
-            Timeout = 8
-        }
         /// <summary>
         /// Wait for event. Take the next message from receiver queue. Check its id and seqence number to match data sent.
         /// </summary>

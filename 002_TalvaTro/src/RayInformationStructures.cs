@@ -66,7 +66,7 @@ namespace TalvaTro
                     string tcpAddress = string.Empty;
                     int udpPort = -1;
                     int tcpPort = -1;
-                    if (serviceFormat == RayConst.RayServiceMessageFormat.rsmfNone)
+                    if (serviceFormat == RayConst.RayServiceMessageFormat.rsmfCServiceInfo)
                     {
                         if (dataLength >= 0x10 && data.Length >= index + 2 + 0x10)
                         {

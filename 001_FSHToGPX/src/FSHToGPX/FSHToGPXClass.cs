@@ -185,7 +185,7 @@ namespace FSHToGPX
                         // Loop through all the waypoints that comprise the group
                         for (int j = 0; j < fgrp.Grp.GrpWaypointList.Length; j++)
                         {
-                            CFileWaypoint fwpt = fgrp.Waypoints[j];
+                            CFileWaypoint fwpt = fgrp.GrpWaypointList[j];
                             List<ulong> routeGuids = null;
 
                             if (frteList != null)
@@ -249,10 +249,10 @@ namespace FSHToGPX
                         {
                             CWaypoint waypointInRoute = null;
 
-                            if (frte.Waypoints != null)
+                            if (frte.RteWaypointList != null)
                             {
                                 CFileWaypoint fwpt = RayUtils.FindRayObjectByGuid<CFileWaypoint>(
-                                    frte.Rte.RteWaypointList[i], frte.Waypoints.ToList());
+                                    frte.Rte.RteWaypointList[i], frte.RteWaypointList.ToList());
 
                                 if (null != fwpt)
                                 {
@@ -419,11 +419,11 @@ namespace FSHToGPX
         private static bool IsInGroup(CFileWaypoint wpt, CFileGroup grp)
         {
             bool pfResult = false;
-            if (null != grp.Waypoints)
+            if (null != grp.GrpWaypointList)
             {
-                for (int i = 0;  i < grp.Waypoints.Length; ++i)
+                for (int i = 0;  i < grp.GrpWaypointList.Length; ++i)
                 {
-                    if (wpt.RayGuid == grp.Waypoints[i].RayGuid)
+                    if (wpt.RayGuid == grp.GrpWaypointList[i].RayGuid)
                     {
                         pfResult = true;
                         break;
@@ -436,11 +436,11 @@ namespace FSHToGPX
         private static bool IsInGroup(CWaypoint wpt, CFileGroup grp)
         {
             bool pfResult = false;
-            if (null != grp.Waypoints)
+            if (null != grp.GrpWaypointList)
             {
-                for (int i = 0; i < grp.Waypoints.Length; ++i)
+                for (int i = 0; i < grp.GrpWaypointList.Length; ++i)
                 {
-                    if (wpt.RayGuid == grp.Waypoints[i].RayGuid)
+                    if (wpt.RayGuid == grp.GrpWaypointList[i].RayGuid)
                     {
                         pfResult = true;
                         break;
@@ -478,31 +478,31 @@ namespace FSHToGPX
                             if ((ret = sr.BaseStream.Read(buf, 0, 14)) == 14)
                             {
                                 CFileRayObjectHeader objHeader = new CFileRayObjectHeader(buf, 14);
-                                if (objHeader.Size < 65535)
+                                if (objHeader.FlobLen < 65535)
                                 {
                                     bbFound = false;
-                                    ret = sr.BaseStream.Read(buf, 0, (int)objHeader.Size);
-                                    if (ret == objHeader.Size)
+                                    ret = sr.BaseStream.Read(buf, 0, (int)objHeader.FlobLen);
+                                    if (ret == objHeader.FlobLen)
                                     {
-                                        CFileRayObjectType objType = (CFileRayObjectType)objHeader.ObjectType;
+                                        CFileRayObjectType objType = (CFileRayObjectType)objHeader.FlobType;
                                         switch (objType)
                                         {
-                                            case CFileRayObjectType.RL90_Waypoint:
-                                                CFileWaypoint wpt = new CFileWaypoint(objHeader.RayGuid, buf, (short)objHeader.Size);
+                                            case CFileRayObjectType.Waypoint:
+                                                CFileWaypoint wpt = new CFileWaypoint(objHeader.RayGuid, buf, (short)objHeader.FlobLen);
                                                 waypointList.Add(wpt);
                                                 break;
-                                            case CFileRayObjectType.RL90_Route:
-                                                CFileRoute rte = new CFileRoute(objHeader.RayGuid, buf, (short)objHeader.Size);
+                                            case CFileRayObjectType.Route:
+                                                CFileRoute rte = new CFileRoute(objHeader.RayGuid, buf, (short)objHeader.FlobLen);
                                                 routeList.Add(rte);
                                                 break;
-                                            case CFileRayObjectType.RL90_Group:
-                                                CFileGroup grp = new CFileGroup(objHeader.RayGuid, buf, (short)objHeader.Size);
+                                            case CFileRayObjectType.Group:
+                                                CFileGroup grp = new CFileGroup(objHeader.RayGuid, buf, (short)objHeader.FlobLen);
                                                 groupList.Add(grp);
                                                 break;
                                             default:
                                                 break;
                                         }
-                                        if (objHeader.Size % 2 > 0) sr.BaseStream.Read(buf, 0, 1);
+                                        if (objHeader.FlobLen % 2 > 0) sr.BaseStream.Read(buf, 0, 1);
                                     }
                                 }
                                 else if (bbFound)
@@ -554,34 +554,34 @@ namespace FSHToGPX
                             if ((ret = sr.BaseStream.Read(buf, 0, 14)) == 14)
                             {
                                 CFileRayObjectHeader objHeader = new CFileRayObjectHeader(buf, 14);
-                                if (objHeader.Size < 65535)
+                                if (objHeader.FlobLen < 65535)
                                 {
                                     bbFound = false;
-                                    ret = sr.BaseStream.Read(buf, 0, (int)objHeader.Size);
-                                    if (ret == objHeader.Size)
+                                    ret = sr.BaseStream.Read(buf, 0, (int)objHeader.FlobLen);
+                                    if (ret == objHeader.FlobLen)
                                     {
-                                        CFileRayObjectType objType = (CFileRayObjectType)objHeader.ObjectType;
+                                        CFileRayObjectType objType = (CFileRayObjectType)objHeader.FlobType;
                                         switch (objType)
                                         {
-                                            case CFileRayObjectType.RL90_Waypoint:
-                                                waypointList.Add(new CFileWaypoint(objHeader.RayGuid, buf, (short)objHeader.Size));
+                                            case CFileRayObjectType.Waypoint:
+                                                waypointList.Add(new CFileWaypoint(objHeader.RayGuid, buf, (short)objHeader.FlobLen));
                                                 break;
-                                            case CFileRayObjectType.RL90_Segment:
-                                                segments.Add(new CFileSegment(objHeader.RayGuid, buf, (short)objHeader.Size));
+                                            case CFileRayObjectType.Segment:
+                                                segments.Add(new CFileSegment(objHeader.RayGuid, buf, (short)objHeader.FlobLen));
                                                 break;
-                                            case CFileRayObjectType.RL90_Track:
-                                                trackList.Add(new CFileTrack(objHeader.RayGuid, buf, (short)objHeader.Size));
+                                            case CFileRayObjectType.Track:
+                                                trackList.Add(new CFileTrack(objHeader.RayGuid, buf, (short)objHeader.FlobLen));
                                                 break;
-                                            case CFileRayObjectType.RL90_Route:
-                                                routeList.Add(new CFileRoute(objHeader.RayGuid, buf, (short)objHeader.Size));
+                                            case CFileRayObjectType.Route:
+                                                routeList.Add(new CFileRoute(objHeader.RayGuid, buf, (short)objHeader.FlobLen));
                                                 break;
-                                            case CFileRayObjectType.RL90_Group:
-                                                groupList.Add(new CFileGroup(objHeader.RayGuid, buf, (short)objHeader.Size));
+                                            case CFileRayObjectType.Group:
+                                                groupList.Add(new CFileGroup(objHeader.RayGuid, buf, (short)objHeader.FlobLen));
                                                 break;
                                             default:
                                                 break;
                                         }
-                                        if (objHeader.Size % 2 > 0) sr.BaseStream.Read(buf, 0, 1);
+                                        if (objHeader.FlobLen % 2 > 0) sr.BaseStream.Read(buf, 0, 1);
                                     }
                                 }
                                 else if (bbFound)
@@ -806,7 +806,7 @@ namespace FSHToGPX
                         byte[] buffer = new byte[size + 14];
 
                         // Write waypoint Rl90FileObjectHeader
-                        CFileRayObjectHeader objHeader = new CFileRayObjectHeader(size, fse.RayGuid, (uint)CFileRayObjectType.RL90_Waypoint);
+                        CFileRayObjectHeader objHeader = new CFileRayObjectHeader(size, fse.RayGuid, (uint)CFileRayObjectType.Waypoint);
                         Buffer.BlockCopy(objHeader.Buffer(), 0, buffer, 0, 14);
 
                         // Write waypoint
@@ -830,7 +830,7 @@ namespace FSHToGPX
 
                         // Write group Rl90FileObjectHeader
                         Buffer.BlockCopy(
-                            new CFileRayObjectHeader(size, fseg.RayGuid, (uint)CFileRayObjectType.RL90_Group
+                            new CFileRayObjectHeader(size, fseg.RayGuid, (uint)CFileRayObjectType.Group
                             ).Buffer(), 0, buffer, 0, 14);
 
                         // write group
@@ -854,7 +854,7 @@ namespace FSHToGPX
 
                         // Write route Rl90FileObjectHeader
                         Buffer.BlockCopy(
-                            new CFileRayObjectHeader(size, fser.RayGuid, (uint)CFileRayObjectType.RL90_Route
+                            new CFileRayObjectHeader(size, fser.RayGuid, (uint)CFileRayObjectType.Route
                             ).Buffer(), 0, buffer, 0, 14);
 
                         // Write route

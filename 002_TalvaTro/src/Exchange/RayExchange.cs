@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using TalvaTro.RayWebServices;
 
 // This class handles the entire communication with the Cyvario device
 namespace TalvaTro
@@ -12,6 +11,8 @@ namespace TalvaTro
         public const int MaxFrameSize = 512; // This is the maximum UDP Frame size
         public const int ReceiveTimeout = 5000; // milli second receive time-out window 
         public const int SendTimeout = 5000; // milli second Send time-out window
+        private const uint CWM_ERROR_INTERNAL = RayConst.E_RAY_FAIL;
+        private const uint CWM_ERROR_SUCCESSS = RayConst.S_RAY_OK;
         // private variables
         private RayDiscoveryWorker rayDiscoveryW;
         private RayEventListener rayEventW;
@@ -29,6 +30,9 @@ namespace TalvaTro
             rayDiscoveryW.PreferableAddress = RayUtils.GetDefaultIPv4Address();
             rayEventW = new RayEventListener(RayExchange.ReceiveTimeout, RayExchange.SendTimeout);
             rayEventW.ProgressChanged += rayEvent_ProgressChanged;
+            timerRayUnitHeartbeat = new System.Windows.Threading.DispatcherTimer();
+            timerRayUnitHeartbeat.Interval = new TimeSpan(0, 0, 0, 0, 100); // Tick every 100 mS
+            timerRayUnitHeartbeat.Tick += new EventHandler(RayUnitHeartBeat);
         }
 
         public RayExchange(string serialNumber, short productID, uint lastGuidIndex)
@@ -44,7 +48,7 @@ namespace TalvaTro
             // Initialize the RayUnit Heartbeat timer
             timerRayUnitHeartbeat = new System.Windows.Threading.DispatcherTimer();
             timerRayUnitHeartbeat.Interval = new TimeSpan(0, 0, 0, 0, 100); // Tick every 100 mS
-            timerRayUnitHeartbeat.Tick += new EventHandler(timerRayUnitHeartbeat_Elapsed);
+            timerRayUnitHeartbeat.Tick += new EventHandler(RayUnitHeartBeat);
         }
 
        ~RayExchange()
@@ -62,6 +66,18 @@ namespace TalvaTro
             private set
             {
                 alive = value; 
+            }
+        }
+
+        public System.Net.IPAddress PreferableAddress
+        {
+            get
+            {
+                return rayDiscoveryW.PreferableAddress;
+            }
+            set
+            {
+                rayDiscoveryW.PreferableAddress = value;
             }
         }
 

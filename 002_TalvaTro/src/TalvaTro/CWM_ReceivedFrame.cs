@@ -10,7 +10,7 @@ namespace TalvaTro
 		{
 			m_dataLength = length;
 			m_data = new byte[(int)m_dataLength];
-			CWM_AddRouteConfirm.Ⴗ(buffer, 0, m_data, 0, (int)m_dataLength, 427, 451);
+			Array.Copy(buffer, 0, m_data, 0, (int)m_dataLength);
 		}
 		public uint MessageId
 		{

@@ -1,3 +1,4 @@
+using System.Runtime.InteropServices;
 using System;
 using System.IO;
 
@@ -19,7 +20,7 @@ namespace TalvaTro
 		}
 		public CWM_SendData(byte[] buffer, short length) : base(983553u, buffer, length)
 		{
-			m_dataLength = CWM_FindByNameConfirm.Ⴃ(buffer, 8, 331, 271);
+			m_dataLength = BitConverter.ToUInt32(buffer, 8);
 			m_maxDataLength = m_dataLength;
 			long available = Math.Max(0L, Math.Min((long)length - 12L, (long)buffer.Length - 12L));
 			m_currentDataLength = (uint)Math.Min(available, (long)((ulong)m_dataLength));
@@ -78,7 +79,7 @@ namespace TalvaTro
 			{
 				Array.Resize(ref m_data, (int)(m_currentDataLength + dataLength));
 			}
-			CWM_AddRouteConfirm.Ⴗ(data, 0, m_data, (int)m_currentDataLength, (int)dataLength, 345, 305);
+			Array.Copy(data, 0, m_data, (int)m_currentDataLength, (int)dataLength);
 			m_currentDataLength += dataLength;
 			return true;
 		}
@@ -93,7 +94,7 @@ namespace TalvaTro
 		}
 		public int Size()
 		{
-			int result = base.Size() + CWM_DeleteRouteConfirm.Ⴗ(m_currentDataLength, 41, 24);
+			int result = base.Size() + Marshal.SizeOf(m_currentDataLength);
 			return result;
 		}
 	}

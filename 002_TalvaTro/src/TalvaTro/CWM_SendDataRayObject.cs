@@ -107,7 +107,7 @@ namespace TalvaTro
             for (int r = 0; r < waypointStruct.NumberOfRoutes; ++r)
             {
                 System.Buffer.BlockCopy(data, WaypointStructSize + waypointStruct.NameLen + waypointStruct.CommentLen + (8 * r), data64, 0, 8);
-                routeGUIDS[r] = CWM_GetUserID.ComposeGUID(data64, 0);
+                routeGUIDS[r] = BitConverter.ToUInt64(data64, 0);
             }
 
             ulong[] groupGUIDS = null;
@@ -117,7 +117,7 @@ namespace TalvaTro
             for (int r = 0; r < waypointStruct.NumberOfGroups; ++r)
             {
                 System.Buffer.BlockCopy(data, WaypointStructSize + waypointStruct.NameLen + waypointStruct.CommentLen + (int)(waypointStruct.NumberOfRoutes * 8) + (8 * r), data64, 0, 8);
-                groupGUIDS[r] = CWM_GetUserID.ComposeGUID(data64, 0);
+                groupGUIDS[r] = BitConverter.ToUInt64(data64, 0);
             }
 
             retVal = new CWaypoint(rayGUID, waypointStruct.Lat, waypointStruct.Lon, waypointStruct.LatMC,
@@ -170,7 +170,7 @@ namespace TalvaTro
             for (int r = 0; r < routeStruct.NumberOfWaypoints; ++r)
             {
                 System.Buffer.BlockCopy(data, RouteStructSize + routeStruct.NameLen + routeStruct.CommentLen + (8 * r), data64, 0, 8);
-                waypointGUIDS[r] = CWM_GetUserID.ComposeGUID(data64, 0);
+                waypointGUIDS[r] = BitConverter.ToUInt64(data64, 0);
             }
 
             int paddingSize = size - RouteStructSize - routeStruct.NameLen - routeStruct.CommentLen - (8 * routeStruct.NumberOfWaypoints);
@@ -225,7 +225,7 @@ namespace TalvaTro
             for (int r = 0; r < groupStruct.NumberOfWaypoints; ++r)
             {
                 System.Buffer.BlockCopy(data, GroupStructSize + groupStruct.NameLen + groupStruct.CommentLen + (8 * r), data64, 0, 8);
-                waypointGUIDS[r] = CWM_GetUserID.ComposeGUID(data64, 0);
+                waypointGUIDS[r] = BitConverter.ToUInt64(data64, 0);
             }
 
             retVal = new CGroup(rayGUID, groupStruct.NameLen, groupStruct.CommentLen, groupStruct.NumberOfWaypoints, name, comment, waypointGUIDS);

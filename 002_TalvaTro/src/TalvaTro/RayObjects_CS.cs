@@ -1,4 +1,3 @@
-using RaytechLayer;
 using System;
 using System.Runtime.InteropServices;
 using System.Collections.Generic;

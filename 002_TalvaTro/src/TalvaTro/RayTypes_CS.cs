@@ -1,4 +1,3 @@
-using RaytechLayer;
 
 namespace TalvaTro
 {

@@ -1,8 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Threading;
-using UI;
-using RayvrDefinitons;
 using System.Windows.Forms;
 
 namespace TalvaTro
@@ -16,9 +14,9 @@ namespace TalvaTro
 			{
 				if (e.UserState is Exception && e.ProgressPercentage < 0)
 				{
-					if (this.ab != null)
+					if (this.OnRayUnitLost != null)
 					{
-						this.ab(((Exception)e.UserState).Message + " [" + e.ProgressPercentage.ToString(), "");
+						this.OnRayUnitLost(((Exception)e.UserState).Message + " [" + e.ProgressPercentage.ToString(), "");
 					}
 				}
 				else if (e.UserState == null && e.ProgressPercentage == 0)
@@ -40,15 +38,15 @@ namespace TalvaTro
 						RayDiscoveryDeviceHeader dev;
 						if (rayDevice.TryGetValue(device.SerialNumber, out dev))
 						{
-							if (this.z != null)
+							if (this.OnRayDiscoveryNotification != null)
 							{
-								this.z(dev.SerialNumber.ToString() + " -> " + dev.UnitType.ToString(), RayDiscoveryType.rdtDevice);
+								this.OnRayDiscoveryNotification(dev.SerialNumber.ToString() + " -> " + dev.UnitType.ToString(), RayDiscoveryType.rdtDevice);
 							}
 
-							if (this.aa != null && rayWaypointService.Count > 0)
+							if (this.OnRayUnitDiscovary != null && rayWaypointService.Count > 0)
 							{
 								IsConnected = true;
-								this.aa(dev.SerialNumber.ToString(), dev.UnitType.ToString());
+								this.OnRayUnitDiscovary(dev.SerialNumber.ToString(), dev.UnitType.ToString());
 							}
 
 							RayUtils.PlotterType = dev.UnitType;
@@ -57,9 +55,9 @@ namespace TalvaTro
 						{
 							rayDevice.Add(device.SerialNumber, device);
 
-							if (this.z != null)
+							if (this.OnRayDiscoveryNotification != null)
 							{
-								this.z(device.SerialNumber.ToString() + " -> " + device.UnitType.ToString(), RayDiscoveryType.rdtDevice);
+								this.OnRayDiscoveryNotification(device.SerialNumber.ToString() + " -> " + device.UnitType.ToString(), RayDiscoveryType.rdtDevice);
 							}
 						}
 					}
@@ -77,17 +75,17 @@ namespace TalvaTro
 						if (rayWaypointService.TryGetValue(service.SerialNumber, out srv))
 						{
 							srv.ExpyreAt = service.ExpyreAt; // RayConsole alive
-							if (this.z != null)
+							if (this.OnRayDiscoveryNotification != null)
 							{
-								this.z(srv.SerialNumber.ToString() + " -> " + srv.ServiceID.ToString() + " -> " + srv.ExpyreAt, RayDiscoveryType.rdtService);
+								this.OnRayDiscoveryNotification(srv.SerialNumber.ToString() + " -> " + srv.ServiceID.ToString() + " -> " + srv.ExpyreAt, RayDiscoveryType.rdtService);
 							}
 						}
 						else
 						{
 							rayWaypointService.Add(service.SerialNumber, service);
-							if (this.z != null)
+							if (this.OnRayDiscoveryNotification != null)
 							{
-								this.z(service.SerialNumber.ToString() + " -> " + service.ServiceID.ToString() + " -> " + service.GUID22.ToString() + " -> " + service.ExpyreAt, RayDiscoveryType.rdtService);
+								this.OnRayDiscoveryNotification(service.SerialNumber.ToString() + " -> " + service.ServiceID.ToString() + " -> " + service.GUID22.ToString() + " -> " + service.ExpyreAt, RayDiscoveryType.rdtService);
 							}
 						}
 					}
@@ -139,16 +137,16 @@ namespace TalvaTro
 
 				case CEventCode.Added:
 				case CEventCode.Modified:
-					if (this.ad != null)
+					if (this.OnWptModified != null)
 					{
-						this.ad("WPT -> " + string.Format("{0:X16}", wptGuid));
+						this.OnWptModified("WPT -> " + string.Format("{0:X16}", wptGuid));
 					}
 					break;
 
 				case CEventCode.Deleted:
-					if (this.ae != null)
+					if (this.OnWptDeleted != null)
 					{
-						this.ae("WPT -> " + string.Format("{0:X16}", wptGuid));
+						this.OnWptDeleted("WPT -> " + string.Format("{0:X16}", wptGuid));
 					}
 					break;
 
@@ -172,16 +170,16 @@ namespace TalvaTro
 
 				case CEventCode.Added:
 				case CEventCode.Modified:
-					if (this.af != null)
+					if (this.OnGrpModified != null)
 					{
-						this.af("GRP -> " + string.Format("{0:X16}", grpGuid));
+						this.OnGrpModified("GRP -> " + string.Format("{0:X16}", grpGuid));
 					}
 					break;
 
 				case CEventCode.Deleted:
-					if (this.ag != null)
+					if (this.OnGrpDeleted != null)
 					{
-						this.ag("GRP -> " + string.Format("{0:X16}", grpGuid));
+						this.OnGrpDeleted("GRP -> " + string.Format("{0:X16}", grpGuid));
 					}
 					break;
 
@@ -205,16 +203,16 @@ namespace TalvaTro
 
 				case CEventCode.Added:
 				case CEventCode.Modified:
-					if (this.ah != null)
+					if (this.OnRteModified != null)
 					{
-						this.ah("RTE -> " + string.Format("{0:X16}", rteGuid));
+						this.OnRteModified("RTE -> " + string.Format("{0:X16}", rteGuid));
 					}
 					break;
 
 				case CEventCode.Deleted:
-					if (this.ai != null)
+					if (this.OnRteDeleted != null)
 					{
-						this.ai("RTE -> " + string.Format("{0:X16}", rteGuid));
+						this.OnRteDeleted("RTE -> " + string.Format("{0:X16}", rteGuid));
 					}
 					break;
 

@@ -59,7 +59,7 @@ namespace TalvaTro
                         dataStream.Write(buffer, 0, buffer.Length);
 
                         WaitForResponseResult waitResult = WaitForResponse(
-                            (uint)CRayObjectMessageType.ConfirmGetUserIDPayload, request.SequenceNumber, out response, out responseLength);
+                            (uint)RayConst.GET_USER_ID_RESPONSE, request.SequenceNumber, out response, out responseLength);
 
                         //
                         // Process response
@@ -94,106 +94,106 @@ namespace TalvaTro
                 switch (errCode)
                 {
                     case 0x80040001:
-                        message = CWM_CheckInGroupByGUID.Ⴅ(1762947991);
+                        message = RayConst.ERD_E_RAY_FAIL;
                         break;
                     case 0x00040002:
-                        message = CWM_CheckInGroupByGUID.Ⴐ(336687039);
+                        message = RayConst.ERD_S_RAY_NOTIMPL;
                         break;
                     case 0x80040003:
-                        message = CWM_CheckInGroupByGUID.Ⴅ(1762947992);
+                        message = RayConst.ERD_E_RAY_INVALIDARG;
                         break;
                     case 0x80040004:
-                        message = CWM_CheckInGroupByGUID.ႠႣ(663775578);
+                        message = RayConst.ERD_E_RAY_POINTER;
                         break;
                     case 0x80040005:
-                        message = CWM_CheckInGroupByGUID.ႠႨ(490410906);
+                        message = RayConst.ERD_E_RAY_NOINTERFACE;
                         break;
                     case 0x80040006:
-                        message = CWM_CheckInGroupByGUID.Ⴜ(28530624);
+                        message = RayConst.ERD_E_RAY_OUTOFMEMORY;
                         break;
                     case 0x80040007:
-                        message = CWM_CheckInGroupByGUID.Ⴍ(1097504243);
+                        message = RayConst.ERD_E_RAY_NOTIMPL;
                         break;
                     case 0x80040B01:
-                        message = CWM_CheckInGroupByGUID.Ⴐ(336687024);
+                        message = RayConst.ERD_W_WAYPOINT_ITEM_LOCKRD;
                         break;
                     case 0x80040B02:
-                        message = CWM_CheckInGroupByGUID.Ⴅ(1762947993);
+                        message = RayConst.ERD_W_WAYPOINT_ITEM_NOT_LOCKED;
                         break;
                     case 0x80040B03:
-                        message = CWM_CheckInGroupByGUID.ႠႣ(663775577);
+                        message = RayConst.ERD_W_WAYPOINT_ITEM_NOT_FOUND;
                         break;
                     case 0x80040B04:
-                        message = CWM_CheckInGroupByGUID.ႠႨ(490410901);
+                        message = RayConst.ERD_W_WAYPOINT_ITEM_ALREADY_IN_LIST;
                         break;
                     case 0x80040B05:
-                        message = CWM_CheckInGroupByGUID.Ⴜ(28530631);
+                        message = RayConst.ERD_W_WAYPOINT_ITEM_NOT_VALID;
                         break;
                     case 0x80040B06:
-                        message = CWM_CheckInGroupByGUID.Ⴍ(1097504242);
+                        message = RayConst.ERD_W_WAYPOINT_WAYPOINT_USED;
                         break;
                     case 0x80040B07:
-                        message = CWM_CheckInGroupByGUID.Ⴐ(336687025);
+                        message = RayConst.ERD_W_WAYPOINT_LIST_LOCKED;
                         break;
                     case 0x80040B08:
-                        message = CWM_CheckInGroupByGUID.Ⴅ(1762947994);
+                        message = RayConst.ERD_W_WAYPOINT_LIST_ALREADY_LOCKED;
                         break;
                     case 0x80040B09:
-                        message = CWM_CheckInGroupByGUID.ႠႣ(663775576);
+                        message = RayConst.ERD_W_WAYPOINT_LIST_NOT_LOCKED;
                         break;
                     case 0x80040B10:
-                        message = CWM_CheckInGroupByGUID.ႠႨ(490410900);
+                        message = RayConst.ERD_E_WAYPOINT_REMOTE_TIMEOUT;
                         break;
                     case 0x80040B11:
-                        message = CWM_CheckInGroupByGUID.Ⴜ(28530630);
+                        message = RayConst.ERD_E_WAYPOINT_INVALID_MESSAGE;
                         break;
                     case 0x80040B12:
-                        message = CWM_CheckInGroupByGUID.Ⴍ(1097504245);
+                        message = RayConst.ERD_E_WAYPOINT_INDEX_OUT_OF_RANGE;
                         break;
                     case 0x80040B13:
-                        message = CWM_CheckInGroupByGUID.Ⴐ(336687026);
+                        message = RayConst.ERD_W_WAYPOINT_END_OF_ROUTE;
                         break;
                     case 0x80040B14:
-                        message = CWM_CheckInGroupByGUID.Ⴅ(1762947995);
+                        message = RayConst.ERD_W_WAYPOINT_ITEM_LOCKED_BY_ANOTHER_USER;
                         break;
                     case 0x80040B15:
-                        message = CWM_CheckInGroupByGUID.ႠႣ(663775583);
+                        message = RayConst.ERD_W_WAYPOINT_NOT_IN_GROUP;
                         break;
                     case 0x80040B16:
-                        message = CWM_CheckInGroupByGUID.ႠႨ(490410903);
+                        message = RayConst.ERD_E_WAYPOINT_UNKNOWN_SORT_TYPE;
                         break;
                     case 0x80040B17:
-                        message = CWM_CheckInGroupByGUID.Ⴜ(28530629);
+                        message = RayConst.ERD_W_WAYPOINT_ROUTE_TOO_SHORT;
                         break;
                     case 0x80040B18:
-                        message = CWM_CheckInGroupByGUID.Ⴍ(1097504244);
+                        message = RayConst.ERD_W_WAYPOINT_NAME_NOT_UNIQUE;
                         break;
                     case 0x80040B19:
-                        message = CWM_CheckInGroupByGUID.Ⴐ(336687027);
+                        message = RayConst.ERD_W_WAYPOINT_ROUTE_FULL;
                         break;
                     case 0x80040B20:
-                        message = CWM_CheckInGroupByGUID.Ⴅ(1762947996);
+                        message = RayConst.ERD_W_WAYPOINT_ALREADY_IN_A_GROUP;
                         break;
                     case 0x80040B21:
-                        message = CWM_CheckInGroupByGUID.ႠႣ(663775582);
+                        message = RayConst.ERD_W_WAYPOINT_ALREADY_IN_ROUTE;
                         break;
                     case 0x80040B22:
-                        message = CWM_CheckInGroupByGUID.ႠႨ(490410902);
+                        message = RayConst.ERD_E_WAYPOINT_UNKNOWN_INTERFACE;
                         break;
                     case 0x80040B23:
-                        message = CWM_CheckInGroupByGUID.Ⴅ(1762947997);
+                        message = RayConst.ERD_W_WAYPOINT_STORAGE_FULL;
                         break;
                     case 0x80040B24:
-                        message = CWM_CheckInGroupByGUID.Ⴍ(1097504247);
+                        message = RayConst.ERD_S_WAYPOINT_DUPLICATE_REMOVED;
                         break;
                     case 0x80040B25:
-                        message = CWM_CheckInGroupByGUID.ႠႨ(490410897);
+                        message = RayConst.ERD_E_WAYPOINT_STOPPED_SAVING_WAYPOINTS;
                         break;
                     case 0x80040B26:
-                        message = CWM_CheckInGroupByGUID.Ⴅ(1762947998);
+                        message = RayConst.ERD_E_WAYPOINT_STOPPED_RECEIVING_WAYPOINTS;
                         break;
                     case 0x80040B27:
-                        message = CWM_CheckInGroupByGUID.Ⴍ(1097504246);
+                        message = RayConst.ERD_E_WAYPOINT_LOAD_CALLBACK_NO_MATCH;
                         break;
                     default:
                         message = string.Empty;
@@ -215,7 +215,7 @@ namespace TalvaTro
         /// <returns>A RayMessage.Err value.</returns>
         public uint DeleteWaypointByGUID(string guid)
         {
-            uint errCode = DeleteRayObjectByGUID(CRayObjectType.Waypoint, System.UInt32.Parse(guid, System.Globalization.NumberStyles.HexNumber));
+            uint errCode = DeleteRayObjectByGUID(CRayObjectType.Waypoint, System.UInt64.Parse(guid, System.Globalization.NumberStyles.HexNumber));
             return errCode;
         }
 
@@ -226,7 +226,7 @@ namespace TalvaTro
         /// <returns>A RayMessage.Err value.</returns>
         public uint DeleteRouteByGUID(string guid)
         {
-            uint errCode = DeleteRayObjectByGUID(CRayObjectType.Route, System.UInt32.Parse(guid, System.Globalization.NumberStyles.HexNumber));
+            uint errCode = DeleteRayObjectByGUID(CRayObjectType.Route, System.UInt64.Parse(guid, System.Globalization.NumberStyles.HexNumber));
             return errCode;
         }
 
@@ -259,15 +259,15 @@ namespace TalvaTro
             switch (rayObjectType)
             {
                 case CRayObjectType.Waypoint:
-                    messageTypeResult = (uint)CRayObjectMessageType.GetTotalNumberOfWaypointsCommand;
+                    messageTypeResult = (uint)RayConst.GET_TOTAL_NUMBER_OF_WAYPOINTS;
                     break;
 
                 case CRayObjectType.Route:
-                    messageTypeResult = (uint)CRayObjectMessageType.GetTotalNumberOfRoutesCommand;
+                    messageTypeResult = (uint)RayConst.GET_TOTAL_NUMBER_OF_ROUTES;
                     break;
 
                 case CRayObjectType.Group:
-                    messageTypeResult = (uint)CRayObjectMessageType.GetTotalNumberOfGroupsCommand;
+                    messageTypeResult = (uint)RayConst.GET_TOTAL_NUMBER_OF_GROUPS;
                     break;
             }
 
@@ -281,15 +281,15 @@ namespace TalvaTro
             switch (rayObjectType)
             {
                 case CRayObjectType.Waypoint:
-                    messageTypeResult = (uint)CRayObjectMessageType.ConfirmGetTotalNumberOfWaypointsPayload;
+                    messageTypeResult = (uint)RayConst.GET_TOTAL_NUMBER_OF_WAYPOINTS_CONFIRM;
                     break;
 
                 case CRayObjectType.Route:
-                    messageTypeResult = (uint)CRayObjectMessageType.ConfirmGetTotalNumberOfRoutesPayload;
+                    messageTypeResult = (uint)RayConst.GET_TOTAL_NUMBER_OF_ROUTES_CONFIRM;
                     break;
 
                 case CRayObjectType.Group:
-                    messageTypeResult = (uint)CRayObjectMessageType.ConfirmGetTotalNumberOfGroupsPayload;
+                    messageTypeResult = (uint)RayConst.GET_TOTAL_NUMBER_OF_GROUPS_CONFIRM;
                     break;
             }
 
@@ -306,7 +306,7 @@ namespace TalvaTro
         /// <returns>A RayMessage.Err value.</returns> 
         public uint GetTotalNumberOfRayObjects(CRayObjectType rayObjectType, out int totalNumberOfRayObjects)
         {
-            uint returnValue = RayMessage.ERR_CANT_CONNECT_TO_MFD;
+            uint returnValue = RayConst.E_RAY_FAIL;
             totalNumberOfRayObjects = -1;
 
             Socket socket = rayEventW.RayClient;
@@ -345,7 +345,7 @@ namespace TalvaTro
                             if (getNumberOfItemsConfirm.IsValid)
                             {
                                 totalNumberOfRayObjects = (int)getNumberOfItemsConfirm.NumberOfItems;
-                                returnValue = RayMessage.RAY_NO_ERROR;
+                                returnValue = RayConst.S_RAY_OK;
                             }
 
                         }
@@ -354,7 +354,7 @@ namespace TalvaTro
             }
             catch
             {
-                returnValue = RayMessage.ERR_CANT_CONNECT_TO_MFD;
+                returnValue = RayConst.E_RAY_FAIL;
             }
 
             return returnValue;
@@ -366,15 +366,15 @@ namespace TalvaTro
             switch (rayObjectType)
             {
                 case CRayObjectType.Waypoint:
-                    messageTypeResult = (uint)CRayObjectMessageType.GetSortedWaypointListCommand;
+                    messageTypeResult = (uint)RayConst.GET_SORTED_WAYPOINT_LIST;
                     break;
 
                 case CRayObjectType.Route:
-                    messageTypeResult = (uint)CRayObjectMessageType.GetSortedRouteListCommand;
+                    messageTypeResult = (uint)RayConst.GET_SORTED_ROUTE_LIST;
                     break;
 
                 case CRayObjectType.Group:
-                    messageTypeResult = (uint)CRayObjectMessageType.GetSortedGroupListCommand;
+                    messageTypeResult = (uint)RayConst.GET_SORTED_GROUP_LIST;
                     break;
             }
 
@@ -387,15 +387,15 @@ namespace TalvaTro
             switch (rayObjectType)
             {
                 case CRayObjectType.Waypoint:
-                    messageTypeResult = (uint)CRayObjectMessageType.ConfirmGetSortedWaypointListPayload;
+                    messageTypeResult = (uint)RayConst.GET_SORTED_WAYPOINT_LIST_CONFIRM;
                     break;
 
                 case CRayObjectType.Route:
-                    messageTypeResult = (uint)CRayObjectMessageType.ConfirmGetSortedRouteListPayload;
+                    messageTypeResult = (uint)RayConst.GET_SORTED_ROUTE_LIST_CONFIRM;
                     break;
 
                 case CRayObjectType.Group:
-                    messageTypeResult = (uint)CRayObjectMessageType.ConfirmGetSortedGroupListPayload;
+                    messageTypeResult = (uint)RayConst.GET_SORTED_GROUP_LIST_CONFIRM;
                     break;
             }
 

@@ -12,12 +12,12 @@ namespace TalvaTro
     public class CWM_GetGroupByGUID : CWM_GUIDAndSequenceNumber
     {
         public CWM_GetGroupByGUID() : base(
-              (uint)CwmMsgIds.CWM_GET_GROUP_BY_GUID)
+              (uint)RayConst.GET_GROUP_BY_GUID)
         {
         }
 
         public CWM_GetGroupByGUID(byte[] buffer, Int16 length)
-            : base((uint)CwmMsgIds.CWM_GET_GROUP_BY_GUID, buffer, length)
+            : base((uint)RayConst.GET_GROUP_BY_GUID, buffer, length)
         {
     }
 
@@ -29,11 +29,11 @@ namespace TalvaTro
     public class CWM_CheckOutGroupByGUID : CWM_GUIDSequenceNumberAndUserID
     {
         public CWM_CheckOutGroupByGUID() : base(
-              (uint)CwmMsgIds.CWM_CHECKOUT_GROUP_BY_GUID)
+              (uint)RayConst.CHECK_OUT_GROUP_BY_GUID)
         {
         }
 
-        public CWM_CheckOutGroupByGUID(byte[] buffer, Int16 length) : base((uint)CwmMsgIds.CWM_CHECKOUT_GROUP_BY_GUID, buffer, length)
+        public CWM_CheckOutGroupByGUID(byte[] buffer, Int16 length) : base((uint)RayConst.CHECK_OUT_GROUP_BY_GUID, buffer, length)
         {
         }
 
@@ -47,10 +47,10 @@ namespace TalvaTro
     public class CWM_UnlockGroupByGUID : CWM_GUID
     {
         public CWM_UnlockGroupByGUID() : base(
-              (uint)CwmMsgIds.CWM_UNLOCK_GROUP_BY_GUID)
+              (uint)RayConst.UNLOCK_GROUP_BY_GUID)
         {
         }
-        public CWM_UnlockGroupByGUID(byte[] buffer, Int16 length) : base((uint)CwmMsgIds.CWM_UNLOCK_GROUP_BY_GUID,
+        public CWM_UnlockGroupByGUID(byte[] buffer, Int16 length) : base((uint)RayConst.UNLOCK_GROUP_BY_GUID,
             buffer, length)
         {
         }

@@ -110,14 +110,15 @@ namespace TalvaTro
             if (heartbeatLost)
             {
                 //Heartbeat not found - stop updating devices 
+                RayDiscoveryDeviceHeader lostDevice = rayDevice.Values.First();
                 timerRayUnitHeartbeat.Stop();
                 rayDevice.Clear();
                 rayWaypointService.Clear();
 
                 IsConnected = false;
                 // Notify connection lost event
-                if (ab != null)
-                    ab(this, new EventArgs());
+                if (OnRayUnitLost != null)
+                    OnRayUnitLost(lostDevice.SerialNumber.ToString(), lostDevice.UnitType.ToString());
             }
         }
 

@@ -460,7 +460,7 @@ namespace TalvaTro
         {
             Int32 iconCode = 0;
             Int32 numIcons;
-            if (PlotterType > RayConst.RayUnitType.C140)
+            if (PlotterType > RayConst.RayUnitType.C140W)
             {
                 numIcons = RayTypes.CyvarioIcons.Length;
             }
