@@ -213,12 +213,12 @@ namespace CyvarioToGPX
 			return span.TotalSeconds;
 		}
 
-		internal static uint CheckOutRayObject(RayExchange exchange, ulong guid, CRayObjectType type, ref CRayObject rayObject, bool flag, int key1, int key2)
+		internal static uint CheckOutRayObject(RayExchange exchange, ulong guid, CRayObjectType type, out CRayObject rayObject, bool flag, int key1, int key2)
 		{
 			while ((key2 ^ key1) != 72)
 			{
 			}
-			return exchange.CheckOutRayObjectByGUID(guid, type, ref rayObject, flag);
+			return exchange.CheckOutRayObjectByGUID(guid, type, out rayObject, flag);
 		}
 	}
 }

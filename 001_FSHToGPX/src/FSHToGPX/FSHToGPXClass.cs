@@ -224,6 +224,7 @@ namespace FSHToGPX
                                 );
 
                             waypoints.Add(wpt);
+                            waypointsInGroup.Add(wpt);
                         }
                     }
 

@@ -26,11 +26,11 @@ namespace CyvarioToGPX
 
             string encoded = GetEncodedString(index);
             int length;
-            char[] chars = new char[length = GpxWriter.GetStringLength(encoded, 100, 124)];
+            char[] chars = new char[length = encoded.Length];
             char[] key = Key;
             int keyLength = key.Length;
             for (int i = 0; i < length; i++)
-                chars[i] = (char)(ushort)(GpxTag.GetCharAt(encoded, i, 216, 168) ^ key[(i + id) % keyLength]);
+                chars[i] = (char)(ushort)(encoded[i] ^ key[(i + id) % keyLength]);
 
             value = new string(chars);
             Cache[index] = value;

@@ -51,7 +51,7 @@ namespace CyvarioToGPX
 			{
 				m_total += m_tracks.Count;
 				foreach (var track in tracks)
-					m_total += GpxTag.GetTrackTotalPoints(track.TrackStruct, 91, 107);
+					m_total += track.Trk.TotalPoints;
 			}
 		}
         
@@ -65,13 +65,13 @@ namespace CyvarioToGPX
 			gpxWriter.WriteAttributeString("xsi:schemaLocation", "http://www.topografix.com/GPX/1/1 http://www.topografix.com/GPX/1/1/gpx.xsd");
 			gpxWriter.WriteAttributeString("xmlns", "http://www.topografix.com/GPX/1/1");
 			gpxWriter.WriteAttributeString("xmlns:xsi", "http://www.w3.org/2001/XMLSchema-instance");
-			gpxWriter.WriteAttributeString(StringTable.DecodeString(182639857), StringTable.DecodeString(182639856));
-			gpxWriter.WriteAttributeString(StringTable.DecodeString(182639863), StringTable.DecodeString(182639862));
-			gpxWriter.WriteStartElement(StringTable.DecodeString(182639861));
-			gpxWriter.WriteElementString(StringTable.DecodeString(182639860), StringTable.DecodeString(182639867));
-			gpxWriter.WriteStartElement(StringTable.DecodeString(182639866));
-			gpxWriter.WriteAttributeString(StringTable.DecodeString(182639865), "http://www.w3.org/2001/XMLSchema-instance");
-			gpxWriter.WriteElementString(StringTable.DecodeString(182639864), StringTable.DecodeString(182639871));
+			gpxWriter.WriteAttributeString("xmlns:fug", GpxTag.fug_namespace);
+			gpxWriter.WriteAttributeString("xmlns:cyvario", GpxTag.ray_namespace);
+			gpxWriter.WriteStartElement("metadata");
+			gpxWriter.WriteElementString(GpxTag.desc, "Cyvario waypoints, routes and tracks");
+			gpxWriter.WriteStartElement(GpxTag.link);
+			gpxWriter.WriteAttributeString(GpxTag.href, "http://www.w3.org/2001/XMLSchema-instance");
+			gpxWriter.WriteElementString(StringTable.DecodeString(182639864), "CyvarioToGPX");
 			gpxWriter.WriteEndElement();
 			gpxWriter.WriteEndElement();
 		}
@@ -101,7 +101,7 @@ namespace CyvarioToGPX
 			if(found)
 			{
 				if(CyvarioToGPXTransformClass.GetGroupStringLength(RayHelpers.GetGroup(rayGroup, 943, 967), 1003, 991) > 0)
-					name = RayHelpers.ConvertXmlText(GpxTag.DecodeIso88591(rayGroup.GrpName, 174, 211), 185, 245);
+					name = RayHelpers.ConvertXmlText(RayUtils.Iso88591ByteArrayToString(rayGroup.GrpName), 185, 245);
 				groupName = name;
 			}
 
@@ -113,19 +113,19 @@ namespace CyvarioToGPX
 			if(point != null)
 			{
 				//Coordinates
-				double latitude  = point.Wpt.latitude  / RayTypes.OneDegreeInt;
-				double longitude = point.Wpt.longitude / RayTypes.OneDegreeInt;
+				double latitude  = point.Wpt.Lat  / RayTypes.OneDegreeInt;
+				double longitude = point.Wpt.Lon / RayTypes.OneDegreeInt;
 
 				//Name
 				string name = null;
-				if(point.WptNameLen > 0)
-					name = RayHelpers.ConvertXmlText(GpxTag.DecodeIso88591(point.WptName, 852, 809), 960, 908);
+				if(point.Wpt.NameLen > 0)
+					name = RayHelpers.ConvertXmlText(RayUtils.Iso88591ByteArrayToString(point.WptName), 960, 908);
 
 				//Comment
 				string comment = null;
-				if(point.WptComLen > 0)
+				if(point.Wpt.CommentLen > 0)
 				{
-					comment = RayHelpers.ConvertXmlText(GpxTag.DecodeIso88591(point.WptCom, 821, 840), 556, 608); 
+					comment = RayHelpers.ConvertXmlText(RayUtils.Iso88591ByteArrayToString(point.WptComment), 556, 608); 
 				}
 
 				gpxWriter.WriteStartElement(tagName);
@@ -135,7 +135,7 @@ namespace CyvarioToGPX
 				//Timestamp UTC
 				TimeSpan timeOfDay = CyvarioToGPXTransformClass.SecondsToTimeSpan(RayHelpers.GetWaypointValue(point.Wpt, 388, 467), 362, 292);
 				DateTime epoch = new DateTime(1970, 1,1);
-				DateTime date = epoch.AddDays(GpxTag.GetWaypointUInt16Field(point.Wpt, 1014, 969));
+				DateTime date = epoch.AddDays(point.Wpt.Date);
 				string time = String.Format("{0:d4}-{1:d2}-{2:d2}T{3:d2}:{4:d2}:{5:d2}", date.Year, date.Month, date.Day, timeOfDay.Hours, timeOfDay.Minutes, timeOfDay.Seconds);  
 
 				gpxWriter.WriteElementString("time", time);
@@ -153,16 +153,16 @@ namespace CyvarioToGPX
 				//Symbol
 				if(!tagName.Equals("trkpt"))
 				{
-					string symbol = StringTable.GetIconNameFor(GpxTag.GetWaypointSmallField(point.Wpt, 753, 692), 25, 96);
+					string symbol = StringTable.GetIconNameFor(point.Wpt.Symbol, 25, 96);
 					if(!string.IsNullOrEmpty(symbol))
 					{
 						gpxWriter.WriteElementString("sym", symbol);
 					}
 				}
 
-				double depth  = (double)(point.Wpt.depth) / 100;
+				double depth  = (double)(point.Wpt.Depth) / 100;
 				bool hasDepth = depth >= 0 && depth <= RayTypes.MaxDepth;
-				double temperature = ((double)point.Wpt.temperature / 100 - RayTypes.BaseTemperature);
+				double temperature = ((double)point.Wpt.Temp / 100 - RayTypes.BaseTemperature);
 				bool hasTemperature = temperature >= RayTypes.MinTemperature && temperature <= RayTypes.MaxTemperature;
 
 				gpxWriter.WriteStartElement("extensions");
@@ -176,15 +176,15 @@ namespace CyvarioToGPX
 				}
 
 				//GUID and group
-				if(tagName.Equals("wpt") || tagName.Equals(StringTable.DecodeString(182639809)))
+				if(tagName.Equals("wpt") || tagName.Equals(GpxTag.rtept))
 				{
-					gpxWriter.WriteElementString(StringTable.DecodeString(182639808), point.RayGuid.ToString(StringTable.DecodeString(182639815)));
+					gpxWriter.WriteElementString(GpxTag.fug_guid, point.RayGuid.ToString(StringTable.DecodeString(182639815)));
 					if(point.Wpt.NumberOfGroups > 0)
 					{
 						string groupGuid = point.WptGroupList[0].ToString(StringTable.DecodeString(182639815));
 						string group = groupName(point.WptGroupList[0]);
-						gpxWriter.WriteElementString(StringTable.DecodeString(182639814), group);
-						gpxWriter.WriteElementString(StringTable.DecodeString(182639813), groupGuid);
+						gpxWriter.WriteElementString(GpxTag.fug_wptgroup, group);
+						gpxWriter.WriteElementString(GpxTag.fug_raygrp, groupGuid);
 					}
 				}
 				gpxWriter.WriteEndElement();
@@ -231,9 +231,9 @@ namespace CyvarioToGPX
 						gpxWriter.WriteStartElement(StringTable.DecodeString(182639870));
 
 						string name = null;
-						if (route.RouteStruct.NameLen > 0)
+						if (route.Rte.NameLen > 0)
 						{
-							name = RayHelpers.ConvertXmlText(GpxTag.DecodeIso88591(route.Name, 400, 493), 226, 174);
+							name = RayHelpers.ConvertXmlText(RayUtils.Iso88591ByteArrayToString(route.RteName), 226, 174);
 							if (!string.IsNullOrEmpty(name))
 							{
 								gpxWriter.WriteElementString("name", name);
@@ -241,23 +241,23 @@ namespace CyvarioToGPX
 						}
 
 						string comment = null;
-						if (route.RouteStruct.CommentLen > 0)
+						if (route.Rte.CommentLen > 0)
 						{
-							comment = RayHelpers.ConvertXmlText(GpxTag.DecodeIso88591(GpxTag.GetRouteTextBytes(route, 983, 915), 385, 508), 212, 152);
+							comment = RayHelpers.ConvertXmlText(RayUtils.Iso88591ByteArrayToString(route.RteComment), 212, 152);
 							if (!string.IsNullOrEmpty(comment))
 							{
-								gpxWriter.WriteElementString(StringTable.DecodeString(182639860), comment);
+								gpxWriter.WriteElementString(GpxTag.desc, comment);
 							}
 						}
 
 						gpxWriter.WriteStartElement("extensions");
-						gpxWriter.WriteElementString("type", GpxTag.GetRouteColorName((RayConst.RayRouteColor)route.RouteStruct.Color, 96, 116));
-						gpxWriter.WriteElementString(StringTable.DecodeString(182639808), route.RayGuid.ToString(StringTable.DecodeString(182639815)));
+						gpxWriter.WriteElementString("type", RayConst.RayColorName((RayConst.RayRouteColor)route.Rte.Color));
+						gpxWriter.WriteElementString(GpxTag.fug_guid, route.RayGuid.ToString(StringTable.DecodeString(182639815)));
 						gpxWriter.WriteEndElement();
 
 						foreach(var point in routePair.Wpts)
 						{
-							writeWaypointRay(gpxWriter, StringTable.DecodeString(182639809), point);
+							writeWaypointRay(gpxWriter, GpxTag.rtept, point);
 						}
 
 						gpxWriter.WriteEndElement();
@@ -297,16 +297,16 @@ namespace CyvarioToGPX
 					if(track != null)
 					{
 						gpxWriter.WriteStartElement(StringTable.DecodeString(182639868));
-						gpxWriter.WriteElementString("name", GpxTag.DecodeIso88591(RayHelpers.GetTrackBytes(track, 617, 514), 850, 815));
+						gpxWriter.WriteElementString("name", RayUtils.Iso88591ByteArrayToString(RayHelpers.GetTrackBytes(track, 617, 514)));
 
 						gpxWriter.WriteStartElement("extensions");
-						gpxWriter.WriteElementString("type", GpxTag.GetRouteColorName((RayConst.RayRouteColor)track.TrackStruct.ColorId, 491, 511));
-						gpxWriter.WriteElementString(StringTable.DecodeString(182639808), track.RayGuid.ToString(StringTable.DecodeString(182639815)));
+						gpxWriter.WriteElementString("type", RayConst.RayColorName((RayConst.RayRouteColor)track.Trk.Color));
+						gpxWriter.WriteElementString(GpxTag.fug_guid, track.RayGuid.ToString(StringTable.DecodeString(182639815)));
 						gpxWriter.WriteEndElement();
 
-						if(track.TrackSegments != null && track.TrackStruct.NumberOfSegments > 0)
+						if(track.Segments != null && track.Trk.SgmmentCount > 0)
 						{
-							trackSegs = track.TrackSegments;
+							trackSegs = track.Segments;
 
 							for(int j = 0; j < trackSegs.Length; j++)
 							{
@@ -316,23 +316,23 @@ namespace CyvarioToGPX
 								{
 									gpxWriter.WriteStartElement("trkseg");
 									gpxWriter.WriteStartElement("extensions");
-									gpxWriter.WriteElementString(StringTable.DecodeString(182639808), trackSeg.RayGuid.ToString(StringTable.DecodeString(182639815)));
+									gpxWriter.WriteElementString(GpxTag.fug_guid, trackSeg.RayGuid.ToString(StringTable.DecodeString(182639815)));
 									gpxWriter.WriteEndElement();
 
-									pts = GpxTag.GetSegmentPointList(StringTable.GetSegmentStruct(trackSeg, 201, 187), 931, 1005);
+									pts = StringTable.GetSegmentStruct(trackSeg, 201, 187).PointList;
 									foreach(var pt1 in pts)
 									{
 										pt = pt1;
 
 										gpxWriter.WriteStartElement("trkpt");
-										latitude = GpxTag.GetTrackPointCoordinate(pt.TrkPtLatitude, 261, 321);
+										latitude = RayUtils.TrackPointLatitude(pt.North);
 										gpxWriter.WriteAttributeString("lat", latitude.ToString(CultureInfo.InvariantCulture));
-										longitude = GpxTag.GetTrackPointCoordinate(pt.TrkPtLongitude, 471, 402);
+										longitude = RayUtils.TrackPointLongitude(pt.East);
 										gpxWriter.WriteAttributeString("lon", longitude.ToString(CultureInfo.InvariantCulture));
 
-										depth = pt.TrkPtDepth / 100d;
+										depth = pt.Depth / 100d;
 										hasDepth = depth >= 0 && depth <= RayTypes.MaxDepth;
-										temperature = GpxTag.GetTrackPointTemperature(pt, 224, 223);
+										temperature = ((double)pt.Temperature / 100 - RayTypes.BaseTemperature);
 										hasTemperature = temperature >= RayTypes.MinTemperature && temperature <= RayTypes.MaxTemperature;
 
 										gpxWriter.WriteStartElement("extensions");
