@@ -96,13 +96,13 @@ namespace RalnoNix.Properties
 					encoded = null;
 					break;
 			}
-			int length = WorkerFshToGpx.GetTextLength(encoded, 100, 124);
+			int length = encoded.Length;
 			char[] decoded = new char[length];
 			char[] key = Key;
 			int keyLength = key.Length;
 			for (int i = 0; i < length; i++)
 			{
-				decoded[i] = (char)(App.GetCharAt(encoded, i, 216, 168) ^ key[(i + id) % keyLength]);
+				decoded[i] = (char)(encoded[i] ^ key[(i + id) % keyLength]);
 			}
 			result = new string(decoded);
 			Cache[index] = result;

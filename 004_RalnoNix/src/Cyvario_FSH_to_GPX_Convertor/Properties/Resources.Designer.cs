@@ -59,32 +59,104 @@ namespace RalnoNix.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string for the window title.
+        /// </summary>
+        internal static string APP_TITLE {
+            get {
+                return ResourceManager.GetString("APP_TITLE", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string for the caption of the chosen Archive.FSH.
+        /// </summary>
+        internal static string FMT_FSH {
+            get {
+                return ResourceManager.GetString("FMT_FSH", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string for the caption of the chosen GPX file.
+        /// </summary>
+        internal static string FMT_GPX {
+            get {
+                return ResourceManager.GetString("FMT_GPX", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string for the Archive.FSH button caption, tooltip and default file name.
+        /// </summary>
+        internal static string HNT_FSH {
+            get {
+                return ResourceManager.GetString("HNT_FSH", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string for the GPX button caption, tooltip and default file name.
+        /// </summary>
+        internal static string HNT_GPX {
+            get {
+                return ResourceManager.GetString("HNT_GPX", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string for the message shown when a conversion ends or fails.
+        /// </summary>
+        internal static string MSG_ERROR {
+            get {
+                return ResourceManager.GetString("MSG_ERROR", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string for the address of the Buy charts link.
+        /// </summary>
+        internal static string URL_BUYCHARTS {
+            get {
+                return ResourceManager.GetString("URL_BUYCHARTS", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string for the address of the Voyage Planner link.
+        /// </summary>
+        internal static string URL_VOYAGEPLANNER {
+            get {
+                return ResourceManager.GetString("URL_VOYAGEPLANNER", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Loads the bundled assembly that holds a requested resource.
         /// </summary>
         internal static global::System.Reflection.Assembly ResolveEmbeddedAssembly(object sender, global::System.ResolveEventArgs args) {
-            if (IsDifferentAssembly(WorkerFshToGpx.GetRequestingAssembly(args, 375, 291), WorkerFshToGpx.LoadExecutingAssembly(299, 370), 581, 519)) {
+            if (IsDifferentAssembly(args.RequestingAssembly, global::System.Reflection.Assembly.GetExecutingAssembly(), 581, 519)) {
                 return null;
             }
             string resourceName = ResourceHelpers.DecodeString(1848543500);
             string dataKey = resourceName;
             string namesKey = ResourceHelpers.ConcatStrings(dataKey, '1', 19, 46);
-            global::System.AppDomain domain = WorkerFshToGpx.GetCurrentDomain(269, 305);
-            global::System.Collections.Generic.Dictionary<string, string> names = (global::System.Collections.Generic.Dictionary<string, string>)MainWindow.GetAppDomainData(domain, namesKey, 889, 816);
+            global::System.AppDomain domain = global::System.AppDomain.CurrentDomain;
+            global::System.Collections.Generic.Dictionary<string, string> names = (global::System.Collections.Generic.Dictionary<string, string>)domain.GetData(namesKey);
             global::System.Reflection.Assembly assembly;
             if (names != null) {
                 assembly = (global::System.Reflection.Assembly)domain.GetData(dataKey);
             }
             else {
                 names = new global::System.Collections.Generic.Dictionary<string, string>();
-                MainWindow.SetAppDomainData(domain, namesKey, names, 51, 3);
-                global::System.Reflection.Assembly executing = WorkerFshToGpx.LoadExecutingAssembly(370, 296);
+                domain.SetData(namesKey, names);
+                global::System.Reflection.Assembly executing = global::System.Reflection.Assembly.GetExecutingAssembly();
                 global::System.IO.Stream stream = ResourceHelpers.GetEmbeddedResourceStream(executing, resourceName, 675, 767);
                 if (stream == null) {
                     return null;
                 }
                 byte[] data = new byte[ResourceHelpers.GetStreamLength(stream, 734, 748) - 1L];
                 int seed = ResourceHelpers.ReadStreamByte(stream, 182, 137);
-                WorkerFshToGpx.ReadStream(stream, data, 0, data.Length, 674, 719);
+                stream.Read(data, 0, data.Length);
                 for (int i = 0; i < data.Length; i++) {
                     data[i] ^= (byte)(i + seed & 255);
                 }
@@ -92,7 +164,7 @@ namespace RalnoNix.Properties {
                 using (global::System.IO.Compression.DeflateStream inflater = new global::System.IO.Compression.DeflateStream(new global::System.IO.MemoryStream(data), global::System.IO.Compression.CompressionMode.Decompress, true)) {
                     byte[] buffer = new byte[1024];
                     int read;
-                    while ((read = WorkerFshToGpx.ReadStream(inflater, buffer, 0, buffer.Length, 543, 625)) > 0) {
+                    while ((read = inflater.Read(buffer, 0, buffer.Length)) > 0) {
                         ResourceHelpers.WriteStreamBytes(output, buffer, 0, read, 667, 761);
                     }
                 }

@@ -13,7 +13,7 @@ namespace RalnoNix.Properties {
         [global::System.Security.SecuritySafeCritical]
         static Settings() {
             Resources.EnsureResolverRegistered();
-            defaultInstance = (Settings)App.SynchronizedSettings(new Settings(), 459, 414);
+            defaultInstance = (Settings)global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings());
         }
 
         public static Settings Default {
