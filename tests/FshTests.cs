@@ -9,6 +9,7 @@ using Xunit;
 
 namespace Tests
 {
+    [Collection("FSH")]
     public class FshTests
     {
         static readonly CWaypoint Alone = Archive.Waypoint(0x11, "ALONE", 50.5, -1.25, "first", 1234);

@@ -6,6 +6,7 @@ using Xunit;
 
 namespace Tests
 {
+    [Collection("FSH")]
     public class WorkerTests
     {
         [Fact]

@@ -102,7 +102,7 @@ namespace TalvaTro
                         {
                             // Received the confirm message
                             // Confirm the error code
-                            CWM_Confirm cw_Confirm = new CWM_Confirm(confirmMessageType);
+                            CWM_Confirm cw_Confirm = new CWM_Confirm(confirmMessageType, pdu, (Int16)pduSequenceNumberMinWord);
                             if (cw_Confirm.IsValid == true)
                             {
                                 retVal = cw_Confirm.ErrorCode;
