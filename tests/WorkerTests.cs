@@ -21,6 +21,7 @@ namespace Tests
             worker.RunWorkerCompleted += (s, e) => done.Set();
             worker.RunWorkerAsync();
             Assert.True(done.Wait(10000));
+            FSHToGPX.FSHToGPXClass.OnConvertorProgressEvent = null; // the worker leaves its handler behind
             Assert.True(File.Exists(gpx));
             Assert.Contains("HOME", File.ReadAllText(gpx));
             SpinWait.SpinUntil(() => { lock (progress) return progress.Contains(100); }, 2000);
