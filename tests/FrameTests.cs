@@ -73,13 +73,15 @@ namespace Tests
         }
 
         [Fact]
-        public void ErrorMessagesForKnownAndUnknownCodes()
+        public void ErrorMessagesAndAnExchangeThatFoundNoUnit()
         {
             var exchange = new RayExchange();
             Assert.Equal(RayConst.ERD_E_RAY_FAIL, exchange.GetRayMessageErrorMessage(RayConst.E_RAY_FAIL));
             Assert.Equal(RayConst.ERD_E_WAYPOINT_LOAD_CALLBACK_NO_MATCH, exchange.GetRayMessageErrorMessage(RayConst.E_WAYPOINT_LOAD_CALLBACK_NO_MATCH));
             Assert.Equal(string.Empty, exchange.GetRayMessageErrorMessage(0x80040B28));
             Assert.Equal(string.Empty, exchange.GetRayMessageErrorMessage(RayConst.S_RAY_OK));
+            Assert.False(exchange.StartEventListener());
+            exchange.StopEventListener();
         }
 
         [Fact]

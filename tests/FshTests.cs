@@ -43,7 +43,11 @@ namespace Tests
             Assert.Equal("first", (string)wpt.Element(ns + "cmt"));
             Assert.Equal("12.34", (string)wpt.Element(ns + "extensions").Element(ns + "depth"));
             XElement member = root.Elements(ns + "wpt").Last(w => (string)w.Element(ns + "name") == "MEMBER");
+            Assert.Equal("2022-01-08T01:00:00", (string)wpt.Element(ns + "time"));
+            Assert.Equal("s1_2.png", (string)wpt.Element(ns + "sym"));
+            Assert.Equal("11", (string)wpt.Element(ns + "extensions").Element(ns + "guid"));
             Assert.Equal("GROUP", (string)member.Element(ns + "extensions").Element(ns + "wpt_group"));
+            Assert.Equal("21", (string)member.Element(ns + "extensions").Element(ns + "ray_grp"));
             XElement rte = root.Element(ns + "rte");
             Assert.Equal("ROUTE", (string)rte.Element(ns + "name"));
             Assert.Equal("blue", (string)rte.Element(ns + "extensions").Element(ns + "type"));
