@@ -87,7 +87,7 @@ namespace CyvarioToGPX
 					foreach(CWaypoint point in groupPair.Wpts)
 						members.Add(new XElement(fug + GpxTag.fug_guid, point.RayGuid.ToString("X16")));
 					extensions.Add(new XElement(fug + GpxTag.fug_raygrp,
-						new XElement(fug + GpxTag.name, GetGroupStringLength(group.Grp, 0, 0) > 0 ? RayUtils.Iso88591ByteArrayToString(group.GrpName.Take(group.Grp.NameLen).ToArray()) : string.Empty),
+						new XElement(fug + GpxTag.name, group.Grp.NameLen > 0 ? RayUtils.Iso88591ByteArrayToString(group.GrpName.Take(group.Grp.NameLen).ToArray()) : string.Empty),
 						new XElement(fug + GpxTag.fug_guid, group.RayGuid.ToString("X16")),
 						members));
 				}
