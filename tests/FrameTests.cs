@@ -42,6 +42,16 @@ namespace Tests
             Assert.False(data.AddData(new byte[14], 14));
             b = data.Buffer();
             Assert.Equal(new byte[] { 1, 2, 3 }, new CWM_SendData(b, (short)b.Length).GetData());
+
+            var guids = new CWM_SendDataGUIDList(new ulong[] { 0x61, 0x62 }) { SequenceNumber = 13 };
+            b = guids.Buffer();
+            Assert.Equal((int)guids.Size(), b.Length);
+            Assert.Equal(BitConverter.GetBytes(0x61ul).Concat(BitConverter.GetBytes(0x62ul)), new CWM_SendData(b, (short)b.Length).GetData());
+
+            byte[] device = new byte[54];
+            device[0] = 2;
+            System.Text.Encoding.ASCII.GetBytes("Cyvario MFD").CopyTo(device, 20);
+            Assert.Equal("Cyvario MFD", RayDiscoveryDeviceHeader.CreateInstance(device).Name);
         }
 
         public static IEnumerable<object[]> RayObjects()
@@ -57,6 +67,7 @@ namespace Tests
         public void SplitFramesJoinBackIntoTheObject(CRayObject rayObject)
         {
             var send = new CWM_SendDataRayObject(rayObject) { SequenceNumber = 12 };
+            Assert.Equal((int)send.Size(), send.Buffer().Length);
             List<byte[]> frames = send.Split(RayExchange.MaxFrameSize);
             Assert.All(frames, f => Assert.True(f.Length <= RayExchange.MaxFrameSize));
             var received = new CWM_SendDataRayObject(0x00008000u);

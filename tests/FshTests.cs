@@ -68,9 +68,7 @@ namespace Tests
             string file = Path.GetTempFileName();
             Assert.True(writer.ToFile(file));
             Assert.Equal(doc.ToString(), XDocument.Load(file).ToString());
-            Stream stream = writer.ToStream();
-            stream.Position = 0;
-            Assert.Equal(doc.ToString(), XDocument.Load(stream).ToString());
+            Assert.Equal(doc.ToString(), XDocument.Load(writer.ToStream()).ToString());
             Assert.Null(new GpxWriter(null, null, null, null).ToXDocument());
         }
 
@@ -132,6 +130,8 @@ namespace Tests
         {
             XDocument doc = FSHToGPXClass.ProcessFSH2GPX(SampleArchive(), "sample");
             Assert.Equal("sample", doc.Root.Descendants().First(e => e.Name.LocalName == "name").Value);
+            XNamespace fug = "http://www.fugawi.com/schemas/extensions/gpx/v3";
+            doc.Root.Descendants(fug + "guid").First(g => g.Value == Alone.RayGuid.ToString("X16")).AddBeforeSelf(new XElement(fug + "temperature", "17.5"));
             string fsh = Path.GetTempFileName();
             FSHToGPXClass.ProcessGpx2FSH(fsh, doc);
 
@@ -148,7 +148,7 @@ namespace Tests
         {
             CWaypoint warm = new CWaypoint(0xABCDEF0123456789, -337500000, 1512500000, 0, 0, 0, 0, 0, 7, 29050, 250, 45296, 19500, 0,
                 4, 5, 0, 0, new byte[] { 0x4E, 0xC9, 0x26, 0x3C }, new byte[] { 0x68, 0x65, 0x6C, 0x6C, 0x6F }, null, null);
-            CRoute route = Archive.Route(0x31, "ROUTE", 4, Alone, warm).Rte;
+            CRoute route = Archive.Route(0x31, "ROUTE", (byte)RayConst.RayRouteColor.rrcBlack, Alone, warm).Rte;
             var routes = new List<CyvarioToGPXTransformClass.CRayObjectWaypointsPair<CRoute>> {
                 new CyvarioToGPXTransformClass.CRayObjectWaypointsPair<CRoute>(route, new List<CWaypoint> { Alone, warm }) };
             var groups = new List<CyvarioToGPXTransformClass.CRayObjectWaypointsPair<CGroup>> {
@@ -168,7 +168,8 @@ namespace Tests
             CFileRoute rte = CyvarioToGPXTransformClass.GPX2CRoutes2(doc, gpx, fug).Single();
             Assert.Equal(0x31ul, rte.RayGuid);
             Assert.Equal("ROUTE", RayUtils.Iso88591ByteArrayToString(rte.Rte.RteName));
-            Assert.Equal(4, rte.Rte.Rte.Color);
+            Assert.Equal("ff000000", doc.Descendants(fug + "color").Single().Value);
+            Assert.Equal((byte)RayConst.RayRouteColor.rrcBlack, rte.Rte.Rte.Color);
             Assert.Equal(new[] { Alone.RayGuid, warm.RayGuid }, rte.Rte.RteWaypointList);
             Assert.Equal(45296u, rte.RteWaypointList[1].Wpt.Time);
             CFileRoute read = new CFileRoute(rte.RayGuid, rte.Buffer(), (short)rte.Size());

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using CyvarioMfd;
@@ -101,6 +102,9 @@ namespace Tests
             var mfd = new Mfd();
             mfd.Start();
             Connection.FreeDiscoveryPort();
+            var other = new UdpClient(); // another program listening on the discovery port
+            other.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            other.Client.Bind(new IPEndPoint(IPAddress.Any, RayConst.listenPort));
             var host = new Thread(() =>
             {
                 dispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
@@ -123,8 +127,43 @@ namespace Tests
             }
             finally
             {
+                other.Close();
                 exchange.StopDiscoveryListener();
                 dispatcher.InvokeShutdown();
+            }
+        }
+
+        [Fact]
+        public void EventListenerEndsWhenTheServiceClosesTheConnection()
+        {
+            var service = new TcpListener(IPAddress.Loopback, 0);
+            service.Start();
+            byte[] announce = new byte[28];
+            BitConverter.GetBytes((short)8).CopyTo(announce, 18);
+            new byte[] { 1, 0, 0, 127 }.CopyTo(announce, 20);
+            BitConverter.GetBytes(((IPEndPoint)service.LocalEndpoint).Port).CopyTo(announce, 24);
+            var listener = new RayEventListener(1000, 1000) { WptService = RayDiscoveryServiceHeader.CreateInstance(announce, RayConst.RayServiceMessageFormat.rsmfCTCPServiceInfo) };
+            var ended = new ManualResetEventSlim();
+            listener.RunWorkerCompleted += (s, e) => ended.Set();
+            service.AcceptTcpClient().Close();
+            Assert.False(listener.CreateEventWaypoint());
+            Assert.True(ended.Wait(5000), "the listener goes on reading a closed connection");
+            listener.Close();
+            service.Stop();
+        }
+
+        [Fact]
+        public void AReplyWithAnotherSequenceNumberIsNotTakenAsTheAnswer()
+        {
+            using (var c = new Connection())
+            {
+                var listener = (RayEventListener)typeof(RayExchange).GetField("rayEventW", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(c.Exchange);
+                byte[] late = new CWM_SequenceNumber(RayConst.GET_TOTAL_NUMBER_OF_WAYPOINTS) { SequenceNumber = 0xDEAD }.Buffer();
+                listener.RayClient.Send(BitConverter.GetBytes((ushort)late.Length));
+                listener.RayClient.Send(late); // its confirm stands in the queue like a late reply to an earlier request
+                Assert.True(SpinWait.SpinUntil(() => { lock (listener.Locker) return listener.MessageQue.Count == 1; }, 5000));
+                Assert.Equal(RayConst.E_RAY_FAIL, c.Exchange.GetTotalNumberOfRayObjects(CRayObjectType.Waypoint, out int total));
+                Assert.Equal(-1, total);
             }
         }
 

@@ -80,6 +80,10 @@ namespace TalvaTro
                 catch (Exception exception)
                 {
                     base.ReportProgress(0, string.Concat("Listener error: ", exception.Message));
+                    if (exception is SocketException)
+                    {
+                        break;
+                    }
                     continue;
                 }
             }
@@ -175,7 +179,13 @@ namespace TalvaTro
             {
                 try
                 {
-                    num += socket.Receive(buffer, offset + num, size - num, SocketFlags.None);
+                    int received = socket.Receive(buffer, offset + num, size - num, SocketFlags.None);
+                    if ((received == 0) && (size > 0))
+                    {
+                        // the remote service has closed the connection
+                        throw new SocketException((int)SocketError.ConnectionReset);
+                    }
+                    num += received;
                 }
                 catch (SocketException exception)
                 {

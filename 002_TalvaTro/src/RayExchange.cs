@@ -210,6 +210,8 @@ namespace TalvaTro
 
                 if ((sequence != sequenceNumber) && (dRes != WaitForResponseResult.Unknown))
                     dRes |= WaitForResponseResult.WrongSequenceNumber;
+                else if (sequence != sequenceNumber)
+                    dRes = WaitForResponseResult.WrongSequenceNumber;
 
                 if (dRes == WaitForResponseResult.Unknown)
                     dRes = WaitForResponseResult.Success;

@@ -743,19 +743,16 @@ namespace FSHToGPX
                 for (int i = 0; i < wpts.Count; ++i)
                 {
                     CWaypoint wpt = wpts[i];
-                    if (0 == wpt.Wpt.Temp)
-                    { 
-                        CFileWaypoint fse = new CFileWaypoint(wpt.RayGuid,
-                            wpt.Wpt.Lat, wpt.Wpt.Lon, wpt.Wpt.LatMC, wpt.Wpt.LonMC,
-                            wpt.Wpt.TD1, wpt.Wpt.TD2, wpt.Wpt.RepetionInterval,
-                            wpt.Wpt.Symbol, wpt.Wpt.Temp, wpt.Wpt.Depth, wpt.Wpt.Time, wpt.Wpt.Date,
-                            wpt.Wpt.StatusFlag, wpt.Wpt.NameLen, wpt.Wpt.CommentLen,
-                            (ushort)0, (ushort)0,
-                            wpt.WptName, wpt.WptComment
-                            );
+                    CFileWaypoint fse = new CFileWaypoint(wpt.RayGuid,
+                        wpt.Wpt.Lat, wpt.Wpt.Lon, wpt.Wpt.LatMC, wpt.Wpt.LonMC,
+                        wpt.Wpt.TD1, wpt.Wpt.TD2, wpt.Wpt.RepetionInterval,
+                        wpt.Wpt.Symbol, wpt.Wpt.Temp, wpt.Wpt.Depth, wpt.Wpt.Time, wpt.Wpt.Date,
+                        wpt.Wpt.StatusFlag, wpt.Wpt.NameLen, wpt.Wpt.CommentLen,
+                        (ushort)0, (ushort)0,
+                        wpt.WptName, wpt.WptComment
+                        );
 
-                        waypointList.Add(fse);
-                    }
+                    waypointList.Add(fse);
                 }
             }
 

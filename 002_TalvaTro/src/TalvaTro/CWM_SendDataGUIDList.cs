@@ -12,6 +12,9 @@ namespace TalvaTro
         public CWM_SendDataGUIDList(ulong[] guidlist) : base((uint)(guidlist.Length * Marshal.SizeOf(typeof(ulong))))
         {
             m_guidlist = guidlist;
+
+            for (int i = 0; i < m_guidlist.Length; ++i)
+                AddData(BitConverter.GetBytes(m_guidlist[i]), 8);
         }
 
         public CWM_SendDataGUIDList(byte[] buffer, short length) : base((uint)length) { }
@@ -22,9 +25,6 @@ namespace TalvaTro
 
             byte[] buffer = base.Buffer();
             memoryStream.Write(buffer, 0, buffer.Length);
-
-            for (int i = 0; i < m_guidlist.Length; ++i)
-                memoryStream.Write(BitConverter.GetBytes(m_guidlist[i]), 0, 8);
 
             byte[] retVal = memoryStream.ToArray();
             return retVal;

@@ -39,7 +39,6 @@ namespace TalvaTro
             System.IO.MemoryStream memoryStream = new System.IO.MemoryStream();
             byte[] buffer = base.Buffer();
             memoryStream.Write(buffer, 0, buffer.Length);
-            memoryStream.Write(m_robj.Buffer(), 0, (int)m_robj.Size());
             return memoryStream.ToArray();
         }
 

@@ -110,7 +110,7 @@ namespace TalvaTro
                 string ipAddress = $"{value[0]}.{value[1]}.{value[2]}.{value[3]}";
                 curpos = curpos + 4;
                 value = RayUtils.GetSubArray(curpos, 32, reverseBytes, data);
-                string name = BitConverter.ToString(value, 0);
+                string name = RayUtils.Iso88591ByteArrayToString(value).Split('\0')[0];
                 curpos = curpos + 32;
                 value = RayUtils.GetSubArray(curpos, 2, reverseBytes, data);
                 short dataLength = BitConverter.ToInt16(value, 0);

@@ -28,10 +28,10 @@ namespace TalvaTro
             {
                 udpSocket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
                 mGroupEP = new IPEndPoint(intAddress, 5800);
+                udpSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, 1);
                 udpSocket.Bind(mGroupEP);
                 if (Environment.OSVersion.Platform == PlatformID.Win32NT) // a Windows-only option
                     udpSocket.SetSocketOption(SocketOptionLevel.Udp, SocketOptionName.Debug, 1);
-                udpSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, 1);
                 udpSocket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastTimeToLive, 0);
                 udpSocket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.AddMembership, new MulticastOption(RayConst.mIpAddress, intAddress));
 

@@ -445,6 +445,7 @@ namespace CyvarioToGPX
 			{
 				retval = new MemoryStream();
 				doc.Save(retval);
+				retval.Position = 0;
 				ret = (retval.Length > 0);
 			}
 			catch

@@ -42,7 +42,7 @@ namespace RalnoNix
 
 
             // do work
-            FSHToGPX.FSHToGPXClass.ConvertFshToGpx(m_filefsh, m_fileGpx);
+            e.Result = FSHToGPX.FSHToGPXClass.ConvertFshToGpx(m_filefsh, m_fileGpx);
 
             // done
         }

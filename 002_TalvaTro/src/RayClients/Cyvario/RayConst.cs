@@ -281,7 +281,7 @@ namespace TalvaTro
                 case "ff00ff00":       return (byte)RayRouteColor.rrcGreen;
                 case "ff0000ff":       return (byte)RayRouteColor.rrcBlue;
                 case "ffff00ff":       return (byte)RayRouteColor.rrcMagenta;
-                case "ff00000":        return (byte)RayRouteColor.rrcBlack;
+                case "ff000000":       return (byte)RayRouteColor.rrcBlack;
             };
 
             return (byte)RayRouteColor.rrcRed; ;
@@ -296,7 +296,7 @@ namespace TalvaTro
                 case RayRouteColor.rrcGreen:    name = "ff00ff00";    break;
                 case RayRouteColor.rrcBlue:     name = "ff0000ff";    break;
                 case RayRouteColor.rrcMagenta:  name = "ffff00ff";    break;
-                case RayRouteColor.rrcBlack:    name = "ff00000";     break;
+                case RayRouteColor.rrcBlack:    name = "ff000000";    break;
             }
 
             return name;

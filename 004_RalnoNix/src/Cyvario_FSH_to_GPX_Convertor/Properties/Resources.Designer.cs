@@ -104,7 +104,7 @@ namespace RalnoNix.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string for the message shown when a conversion ends or fails.
+        ///   Looks up a localized string for the message shown when a conversion fails.
         /// </summary>
         internal static string MSG_ERROR {
             get {

@@ -180,7 +180,10 @@ namespace RalnoNix
 
         private void Wfg_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            MessageBox.Show(String.Format(Properties.Resources.MSG_ERROR, m_fsh, m_gpx));
+            if (e.Error != null || !(bool)e.Result)
+            {
+                MessageBox.Show(String.Format(Properties.Resources.MSG_ERROR, m_fsh, m_gpx, e.Error));
+            }
 
             m_cptfsh = Properties.Resources.HNT_FSH;
             m_cptgpx = Properties.Resources.HNT_GPX;
