@@ -1,318 +1,114 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Windows.Threading;
 
+// This class handles the entire communication with the Cyvario device
 namespace TalvaTro
 {
     public partial class RayExchange : IExchangeInterface
     {
-        /// <summary>
-        /// eventlistener progress changed event handler
-        /// </summary>
-        /// <param name="sender"></param>
-        /// <param name="e"></param>
-        void rayEvent_ProgressChanged(object sender, System.ComponentModel.ProgressChangedEventArgs e)
+        // public constants section
+        public const int MaxDataLen = 32 * 1024;  // 32 kbyte is the maximum transfer size
+        public const int MaxFrameSize = 512; // This is the maximum UDP Frame size
+        public const int ReceiveTimeout = 5000; // milli second receive time-out window 
+        public const int SendTimeout = 5000; // milli second Send time-out window
+        private const uint CWM_ERROR_INTERNAL = RayConst.E_RAY_FAIL;
+        private const uint CWM_ERROR_SUCCESSS = RayConst.S_RAY_OK;
+        // private variables
+        private RayDiscoveryWorker rayDiscoveryW;
+        private RayEventListener rayEventW;
+        private bool alive = false;
+        private DateTime lastRayUnitHeartbeat;
+        private System.Windows.Threading.DispatcherTimer timerRayUnitHeartbeat = null;
+        private Dictionary<uint, RayDiscoveryDeviceHeader> rayDevice = new Dictionary<uint, RayDiscoveryDeviceHeader>();
+        private Dictionary<uint, RayDiscoveryServiceHeader> rayWaypointService = new Dictionary<uint, RayDiscoveryServiceHeader>();
+        private uint userId = 0;
+
+        public RayExchange()
         {
-            CWM_ReceivedFrame fs = null;
-            if (e.UserState != null && e.UserState is CWM_ReceivedFrame)
-                fs = (CWM_ReceivedFrame)e.UserState;
+            rayDiscoveryW = new RayDiscoveryWorker();
+            rayDiscoveryW.ProgressChanged += rayDiscovery_ProgressChanged;
+            rayDiscoveryW.PreferableAddress = RayUtils.GetDefaultIPv4Address();
+            rayEventW = new RayEventListener(RayExchange.ReceiveTimeout, RayExchange.SendTimeout);
+            rayEventW.ProgressChanged += rayEvent_ProgressChanged;
+            timerRayUnitHeartbeat = new System.Windows.Threading.DispatcherTimer();
+            timerRayUnitHeartbeat.Interval = new TimeSpan(0, 0, 0, 0, 100); // Tick every 100 mS
+            timerRayUnitHeartbeat.Tick += new EventHandler(RayUnitHeartBeat);
+        }
 
-            CEventStruct arg = new CEventStruct(CEventType.Unknown, CEventCode.Unknown, 0, string.Empty);
-            if (fs != null)
+        public RayExchange(string serialNumber, short productID, uint lastGuidIndex)
+        {
+            rayDiscoveryW = new RayDiscoveryWorker();
+            rayDiscoveryW.ProgressChanged += rayDiscovery_ProgressChanged;
+            rayDiscoveryW.PreferableAddress = RayUtils.GetDefaultIPv4Address();
+            rayEventW = new RayEventListener(RayExchange.ReceiveTimeout, RayExchange.SendTimeout);
+            rayEventW.ProgressChanged += rayEvent_ProgressChanged;
+     
+            // Initialize unique Guid 
+             RayUtils.InitializeGuid(serialNumber, productID, lastGuidIndex);
+            // Initialize the RayUnit Heartbeat timer
+            timerRayUnitHeartbeat = new System.Windows.Threading.DispatcherTimer();
+            timerRayUnitHeartbeat.Interval = new TimeSpan(0, 0, 0, 0, 100); // Tick every 100 mS
+            timerRayUnitHeartbeat.Tick += new EventHandler(RayUnitHeartBeat);
+        }
+
+       ~RayExchange()
+        {
+            StopDiscoveryListener();
+            StopEventListener();
+        }
+
+        public bool IsConnected
+        {
+            get
             {
-                UInt32 msgId = fs.MessageId;
-                byte[] nm = fs.GetData();
-                Int16 msgLen = (Int16)fs.GetDataLength();
-
-                CEventType evt = CEventType.Unknown;
-                CEventCode evc = CEventCode.Unknown;
-                UInt64 guid = 0;
-                string name = string.Empty;
-
-                CWM_Event wptEvent = null;
-                CWM_ItemChanged itemChanged = null;
-
-                switch (msgId)
-                {
-                    case 0x000F0005:
-                        wptEvent = new CWM_Event(msgId, nm, msgLen);
-                        if (wptEvent.IsValid)
-                        {
-                            evt = CEventType.WptEvent;
-                        }
-                        break;
-
-                    case 0x000F0007:
-                        itemChanged = new CWM_ItemChanged(msgId, nm, msgLen);
-                        guid = itemChanged.GUID;
-                        if (itemChanged.IsValid)
-                        {
-                            evt = CEventType.WptEvent;
-                        }
-                        break;
-
-                    case 0x000F0045:
-                        wptEvent = new CWM_Event(msgId, nm, msgLen);
-                        if (wptEvent.IsValid)
-                        {
-                            evt = CEventType.RteEvent;
-                        }
-                        break;
-
-                    case 0x000F0047:
-                        itemChanged = new CWM_ItemChanged(msgId, nm, msgLen);
-                        guid = itemChanged.GUID;
-                        if (itemChanged.IsValid)
-                        {
-                            evt = CEventType.RteEvent;
-                        }
-                        break;
-
-                    case 0x000F0085:
-                        wptEvent = new CWM_Event(msgId, nm, msgLen);
-                        if (wptEvent.IsValid)
-                        {
-                            evt = CEventType.GrpEvent;
-                        }
-                        break;
-
-                    case 0x000F0087:
-                        itemChanged = new CWM_ItemChanged(msgId, nm, msgLen);
-                        guid = itemChanged.GUID;
-                        if (itemChanged.IsValid)
-                        {
-                            evt = CEventType.GrpEvent;
-                        }
-                        break;
-                }
-
-                if (wptEvent != null)
-                {
-                    if (wptEvent.IsValid)
-                    {
-                        switch (wptEvent.Event)
-                        {
-                            case 0 :
-                                evc = CEventCode.MCheckOut;
-                                break;
-                            case 1 :
-                                evc = CEventCode.MCheckIn;
-                                break;
-                            default :
-                                name = wptEvent.Event.ToString();
-                                break;
-                        }
-                    }
-                    else
-                        name = "Invalid event";
-                }
-
-                if (itemChanged != null)
-                {
-                    guid = itemChanged.GUID;
-                    if (itemChanged.IsValid)
-                    {
-                        switch (itemChanged.ChangeState)
-                        {
-                            case 0 :
-                                evc = CEventCode.Added;
-                                break;
-                            case 1:
-                                evc = CEventCode.Deleted;
-                                break;
-                            case 2:
-                                evc = CEventCode.Modified;
-                                break;
-                            case 3:
-                                evc = CEventCode.Unlocked;
-                                break;
-                            case 4:
-                                evc = CEventCode.InRoute;
-                                break;
-                            default:
-                                name = itemChanged.ChangeState.ToString();
-                                break;
-                        }
-                    }
-                    else
-                        name = "Invalid change";
-                }
-
-                arg = new CEventStruct(evt, evc, guid, name);
+                return alive;
             }
-
-            if (OnRayEventNotification != null)
+            private set
             {
-                OnRayEventNotification(arg);
-            }
-
-            switch (arg.EventType)
-            {
-                case CEventType.WptEvent :
-                    eventWpt(arg.EventCode, arg.Guid);
-                    break;
-
-                case CEventType.RteEvent:
-                    eventRte(arg.EventCode, arg.Guid);
-                    break;
-
-                case CEventType.GrpEvent:
-                    eventGrp(arg.EventCode, arg.Guid);
-                    break;
+                alive = value; 
             }
         }
 
-        /// <summary>
-        /// Wait for event. Take the next message from receiver queue. Check its id and seqence number to match data sent.
-        /// </summary>
-        /// <param name="messageId">Message iD to search for</param>
-        /// <param name="sequenceNumber">Sequence number to search for</param>
-        /// <param name="res">If successfull: message payload</param>
-        /// <param name="msgLen">If successfull: size of message payload</param>
-        /// <returns>WaitForResponseResult</returns>
-        WaitForResponseResult WaitForResponse(UInt32 messageId, UInt32 sequenceNumber, out byte[] res, out UInt16 msgLen)
+        public System.Net.IPAddress PreferableAddress
         {
-            CWM_ReceivedFrame msg = null;
-            WaitForResponseResult dRes = WaitForResponseResult.Unknown;
-            int startTime = Environment.TickCount;
-            res = null;
-            msgLen = 0;
-            bool mFound = false;
-
-            while (!mFound)
+            get
             {
-                if (Environment.TickCount > (startTime + 5000))
-                {
-                    dRes = WaitForResponseResult.Timeout;
-                    break;
-                }
+                return rayDiscoveryW.PreferableAddress;
+            }
+            set
+            {
+                rayDiscoveryW.PreferableAddress = value;
+            }
+        }
 
-                lock (rayEventW.Locker)
+        // public events
+        public event RayDiscoveryNotificationEvent OnRayDiscoveryNotification;
+        public event RayUnitDiscoveryEvent OnRayUnitDiscovary;
+        public event RayUnitLostEvent OnRayUnitLost;
+        public event RayEventNotificationEvent OnRayEventNotification;
+        public event RayObjectModifiedEvent OnWptModified;
+        public event RayObjectModifiedEvent OnWptDeleted;
+        public event RayObjectModifiedEvent OnGrpModified;
+        public event RayObjectModifiedEvent OnGrpDeleted;
+        public event RayObjectModifiedEvent OnRteModified;
+        public event RayObjectModifiedEvent OnRteDeleted;
+
+        // private methods
+        private RayDiscoveryServiceHeader getWaypointService()
+        {
+            RayDiscoveryServiceHeader rdsh = null;
+            if((rayDevice.Count > 0) && (rayWaypointService.Count > 0))
+            {
+                foreach(KeyValuePair<uint, RayDiscoveryDeviceHeader> device in rayDevice)
                 {
-                    if (rayEventW.MessageQue.Count > 0)
+                    rayWaypointService.TryGetValue(device.Key, out rdsh);
+                    if(rdsh != null)
                     {
-                        mFound = true;
-                        msg = rayEventW.MessageQue.Dequeue();
+                        return rdsh;
                     }
                 }
             }
-
-            if (msg != null)
-            {
-                res = msg.GetData();
-                msgLen = (UInt16)msg.GetDataLength();
-
-                UInt32 sequence = BitConverter.ToUInt32(res, 4);
-
-                if (msg.MessageId != messageId)
-                    dRes = WaitForResponseResult.WrongMessageId;
-
-                if ((sequence != sequenceNumber) && (dRes != WaitForResponseResult.Unknown))
-                    dRes |= WaitForResponseResult.WrongSequenceNumber;
-                else if (sequence != sequenceNumber)
-                    dRes = WaitForResponseResult.WrongSequenceNumber;
-
-                if (dRes == WaitForResponseResult.Unknown)
-                    dRes = WaitForResponseResult.Success;
-            }
-
-            return dRes;
-        }
-
-        /// <summary>
-        /// Start listenting for exchanges event
-        /// </summary>
-        /// <returns>Did we successfuly created event listener?</returns>
-        public bool StartEventListener()
-        {
-            bool Res = rayEventW != null && rayWaypointService.Count > 0;
-
-            if (Res)
-            {
-                RayDiscoveryServiceHeader sh = null;
-                foreach( KeyValuePair<uint, RayDiscoveryDeviceHeader> kvp in rayDevice)
-                {
-                    rayWaypointService.TryGetValue(kvp.Key, out sh);
-                    if (sh != null)
-                        break;
-                }
-
-                Res = sh != null;
-                if (Res)
-                {
-                    rayEventW.WptService = sh;
-
-                    if (!rayEventW.CreateEventWaypoint() && rayEventW.IsReady)
-                    {
-                        rayEventW.GetTotalNumberOfRoutes();
-                        Res = true;
-                    }
-                    else
-                        Res = false;
-                }
-            }
-
-            return Res;
-        }
-
-        /// <summary>
-        /// Disconnect event listener. It's no longer necesary.
-        /// </summary>
-        public void StopEventListener()
-        {
-            rayEventW.Close();
-        }
-
-        /// <summary>
-        ///  Convert error code form exchange library to human readable message.
-        /// </summary>
-        /// <param name="errCode">Exchange library error code to analyse</param>
-        /// <returns>Error Description</returns>
-        public string GetExcchangeErrorMessage(int errCode)
-        {
-            string Res;
-
-            if (errCode < 0)
-            {
-                switch(errCode)
-                {
-                    case -1:
-                        Res = "ERROR_COMAND_TIMEOUT";
-                        break;
-                    case -2:
-                        Res = "ERROR_NOT_ENOUGH_MEMORY";
-                        break;
-                    case -3:
-                        Res = "ERROR_UDP_INITIAL_PORT is";
-                        break;
-                    case -4:
-                        Res = "ERROR_CHANEL_NOT_CONNECTED";
-                        break;
-                    case -5:
-                        Res = "ERROR_ALREADY_CONNECTED";
-                        break;
-                    case -6:
-                        Res = "ERROR_CONNECT_CHANEL";
-                        break;
-                    case -7:
-                        Res = "ERROR_DISCOVERY_CONFIRM";
-                        break;
-                    case -8:
-                        Res = "ERROR_INITIALIZING";
-                        break;
-                    case -9:
-                        Res = "ERROR_NOT_INITIALIZED";
-                        break;
-                    default : 
-                        Res = "Unknown";
-                        break;
-                }
-            }
-            else
-                Res = string.Empty;
-
-            return Res;
+           return null;
         }
     }
 }
