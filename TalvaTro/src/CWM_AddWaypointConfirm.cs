@@ -11,10 +11,5 @@ namespace TalvaTro
             : base(983043u, buffer, length)
         {
         }
-
-        internal static char Ⴍ(string text, int index, int key1, int key2)
-        {
-            return text[index];
-        }
     }
 }

@@ -11,10 +11,5 @@ namespace TalvaTro
             : base(983308u, buffer, length)
         {
         }
-
-        internal static string Ⴗ(string first, string second, int key1, int key2)
-        {
-            return first + second;
-        }
     }
 }

@@ -1,7 +1,6 @@
 using System.Runtime.InteropServices;
 using System;
 using System.IO;
-using System.Net.NetworkInformation;
 
 namespace TalvaTro
 {
@@ -23,11 +22,6 @@ namespace TalvaTro
         {
             m_userid = BitConverter.ToUInt32(buffer, 8);
             m_guid = BitConverter.ToUInt64(buffer, 12);
-        }
-
-        internal static bool Ⴓ(NetworkInterface networkInterface, NetworkInterfaceComponent component, int key1, int key2)
-        {
-            return networkInterface.Supports(component);
         }
 
         public uint UserID

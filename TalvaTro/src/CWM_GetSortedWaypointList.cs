@@ -11,10 +11,5 @@ namespace TalvaTro
             : base(983296u, buffer, length)
         {
         }
-
-        internal static int Ⴓ(string text, int key1, int key2)
-        {
-            return text.Length;
-        }
     }
 }

@@ -1,5 +1,3 @@
-using System;
-
 namespace TalvaTro
 {
     public class CWM_GetTotalNumberOfWaypointsConfirm : CWM_GetNumberOfItemsConfirm
@@ -12,11 +10,6 @@ namespace TalvaTro
         public CWM_GetTotalNumberOfWaypointsConfirm(byte[] buffer, short length)
             : base(983049u, buffer, length)
         {
-        }
-
-        internal static TimeSpan Ⴐ(DateTime first, DateTime second, int key1, int key2)
-        {
-            return first - second;
         }
     }
 }

@@ -1,5 +1,3 @@
-using System.Net.NetworkInformation;
-
 namespace TalvaTro
 {
     public class CWM_GetWaypointByGUIDConfirm : CWM_Confirm
@@ -12,11 +10,6 @@ namespace TalvaTro
         public CWM_GetWaypointByGUIDConfirm(byte[] buffer, short length)
             : base(983046u, buffer, length)
         {
-        }
-
-        internal static OperationalStatus Ⴓ(NetworkInterface networkInterface, int key1, int key2)
-        {
-            return networkInterface.OperationalStatus;
         }
     }
 }

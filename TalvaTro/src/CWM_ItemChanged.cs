@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using System.IO;
-using System.Net.NetworkInformation;
 
 namespace TalvaTro
 {
@@ -19,11 +18,6 @@ namespace TalvaTro
             : base(messageID, buffer, length)
         {
             m_changeState = BitConverter.ToUInt32(buffer, 12);
-        }
-
-        internal static NetworkInterface[] Ⴀ(int key1, int key2)
-        {
-            return NetworkInterface.GetAllNetworkInterfaces();
         }
 
         public uint ChangeState

@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Runtime.InteropServices;
 
@@ -18,21 +17,6 @@ namespace TalvaTro
             : base(983552u, buffer, length)
         {
             m_flob = BitConverter.ToUInt32(buffer, 16);
-        }
-
-        internal static ulong Ⴄ(string text, NumberStyles styles, int key1, int key2)
-        {
-            return ulong.Parse(text, styles);
-        }
-
-        internal static object Ⴈ(IntPtr pointer, Type structureType, int key1, int key2)
-        {
-            return Marshal.PtrToStructure(pointer, structureType);
-        }
-
-        internal static int Ⴓ(string text, int key1, int key2)
-        {
-            return text.Length;
         }
 
         public uint FLOB

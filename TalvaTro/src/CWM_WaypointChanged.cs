@@ -1,6 +1,3 @@
-using System;
-using System.Runtime.InteropServices;
-
 namespace TalvaTro
 {
     public class CWM_WaypointChanged : CWM_ItemChanged
@@ -13,16 +10,6 @@ namespace TalvaTro
         public CWM_WaypointChanged(byte[] buffer, short length)
             : base(983047u, buffer, length)
         {
-        }
-
-        internal static string Ⴄ(ref ulong value, string format, int key1, int key2)
-        {
-            return value.ToString(format);
-        }
-
-        internal static void Ⴈ(IntPtr source, byte[] destination, int startIndex, int length, int key1, int key2)
-        {
-            Marshal.Copy(source, destination, startIndex, length);
         }
     }
 }
