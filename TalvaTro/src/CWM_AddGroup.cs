@@ -5,10 +5,10 @@ namespace TalvaTro
 {
 	public class CWM_AddGroup : CWM_GUIDAndSequenceNumber
 	{
-		public CWM_AddGroup() : base(983431u)
+		public CWM_AddGroup() : base(RayConst.ADD_GROUP)
 		{
 		}
-		public CWM_AddGroup(byte[] buffer, short length) : base(983431u, buffer, length)
+		public CWM_AddGroup(byte[] buffer, short length) : base(RayConst.ADD_GROUP, buffer, length)
 		{
 		}
 		internal static string GetExceptionMessage(Exception exception)

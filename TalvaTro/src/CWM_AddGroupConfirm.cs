@@ -4,10 +4,10 @@ namespace TalvaTro
 {
 	public class CWM_AddGroupConfirm : CWM_Confirm
 	{
-		public CWM_AddGroupConfirm() : base(983171u)
+		public CWM_AddGroupConfirm() : base(RayConst.ADD_GROUP_CONFIRM)
 		{
 		}
-		public CWM_AddGroupConfirm(byte[] buffer, short length) : base(983171u, buffer, length)
+		public CWM_AddGroupConfirm(byte[] buffer, short length) : base(RayConst.ADD_GROUP_CONFIRM, buffer, length)
 		{
 		}
 		internal static void ReverseArray(Array array)

@@ -3,12 +3,12 @@ namespace TalvaTro
     public class CWM_AddWaypoint : CWM_GUIDAndSequenceNumber
     {
         public CWM_AddWaypoint()
-            : base(983303u)
+            : base(RayConst.ADD_WAYPOINT)
         {
         }
 
         public CWM_AddWaypoint(byte[] buffer, short length)
-            : base(983303u, buffer, length)
+            : base(RayConst.ADD_WAYPOINT, buffer, length)
         {
         }
     }

@@ -3,12 +3,12 @@ namespace TalvaTro
     public class CWM_AddWaypointConfirm : CWM_Confirm
     {
         public CWM_AddWaypointConfirm()
-            : base(983043u)
+            : base(RayConst.ADD_WAYPOINT_CONFIRM)
         {
         }
 
         public CWM_AddWaypointConfirm(byte[] buffer, short length)
-            : base(983043u, buffer, length)
+            : base(RayConst.ADD_WAYPOINT_CONFIRM, buffer, length)
         {
         }
     }

@@ -2,11 +2,11 @@ namespace TalvaTro
 {
     public class CWM_CheckInGroupByGUID : CWM_GUIDSequenceNumberAndUserID
     {
-		public CWM_CheckInGroupByGUID() : base(983430u)
+		public CWM_CheckInGroupByGUID() : base(RayConst.CHECK_IN_GROUP_BY_GUID)
 		{
 		}
 
-		public CWM_CheckInGroupByGUID(byte[] buffer, short length) : base(983430u, buffer, length)
+		public CWM_CheckInGroupByGUID(byte[] buffer, short length) : base(RayConst.CHECK_IN_GROUP_BY_GUID, buffer, length)
 		{
 		}
     }

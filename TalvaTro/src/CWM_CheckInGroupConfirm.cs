@@ -2,10 +2,10 @@ namespace TalvaTro
 {
 	public class CWM_CheckInGroupConfirm : CWM_Confirm
 	{
-		public CWM_CheckInGroupConfirm() : base(983170u)
+		public CWM_CheckInGroupConfirm() : base(RayConst.CHECK_IN_GROUP_CONFIRM)
 		{
 		}
-		public CWM_CheckInGroupConfirm(byte[] buffer, short length) : base(983170u, buffer, length)
+		public CWM_CheckInGroupConfirm(byte[] buffer, short length) : base(RayConst.CHECK_IN_GROUP_CONFIRM, buffer, length)
 		{
 		}
 		internal static string Replace(string text, string oldValue, string newValue)

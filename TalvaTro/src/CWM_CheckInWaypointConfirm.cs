@@ -3,12 +3,12 @@ namespace TalvaTro
     public class CWM_CheckInWaypointConfirm : CWM_Confirm
     {
         public CWM_CheckInWaypointConfirm()
-            : base(983042u)
+            : base(RayConst.CHECK_IN_WAYPOINT_CONFIRM)
         {
         }
 
         public CWM_CheckInWaypointConfirm(byte[] buffer, short length)
-            : base(983042u, buffer, length)
+            : base(RayConst.CHECK_IN_WAYPOINT_CONFIRM, buffer, length)
         {
         }
     }

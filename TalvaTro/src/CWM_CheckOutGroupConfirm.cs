@@ -6,10 +6,10 @@ namespace TalvaTro
 {
 	public class CWM_CheckOutGroupConfirm : CWM_Confirm
 	{
-		public CWM_CheckOutGroupConfirm() : base(983169u)
+		public CWM_CheckOutGroupConfirm() : base(RayConst.CHECK_OUT_GROUP_CONFIRM)
 		{
 		}
-		public CWM_CheckOutGroupConfirm(byte[] buffer, short length) : base(983169u, buffer, length)
+		public CWM_CheckOutGroupConfirm(byte[] buffer, short length) : base(RayConst.CHECK_OUT_GROUP_CONFIRM, buffer, length)
 		{
 		}
 

@@ -3,12 +3,12 @@ namespace TalvaTro
     public class CWM_CheckOutWaypointConfirm : CWM_Confirm
     {
         public CWM_CheckOutWaypointConfirm()
-            : base(983041u)
+            : base(RayConst.CHECK_OUT_WAYPOINT_CONFIRM)
         {
         }
 
         public CWM_CheckOutWaypointConfirm(byte[] buffer, short length)
-            : base(983041u, buffer, length)
+            : base(RayConst.CHECK_OUT_WAYPOINT_CONFIRM, buffer, length)
         {
         }
     }

@@ -5,10 +5,10 @@ namespace TalvaTro
 {
 	public class CWM_DeleteAll : CWM_SequenceNumber
 	{
-		public CWM_DeleteAll() : base(983475u)
+		public CWM_DeleteAll() : base(RayConst.DELETE_ALL)
 		{
 		}
-		public CWM_DeleteAll(byte[] buffer, short length) : base(983475u, buffer, length)
+		public CWM_DeleteAll(byte[] buffer, short length) : base(RayConst.DELETE_ALL, buffer, length)
 		{
 		}
 		internal static int Receive(Socket socket, byte[] buffer, int offset, int size, SocketFlags socketFlags)

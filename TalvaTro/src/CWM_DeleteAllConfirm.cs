@@ -3,12 +3,12 @@ namespace TalvaTro
     public class CWM_DeleteAllConfirm : CWM_Confirm
     {
         public CWM_DeleteAllConfirm()
-            : base(983217u)
+            : base(RayConst.DELETE_ALL_CONFIRM)
         {
         }
 
         public CWM_DeleteAllConfirm(byte[] buffer, short length)
-            : base(983217u, buffer, length)
+            : base(RayConst.DELETE_ALL_CONFIRM, buffer, length)
         {
         }
     }

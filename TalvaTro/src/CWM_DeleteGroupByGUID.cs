@@ -4,10 +4,10 @@ namespace TalvaTro
 {
 	public class CWM_DeleteGroupByGUID : CWM_GUIDAndSequenceNumber
 	{
-		public CWM_DeleteGroupByGUID() : base(983432u)
+		public CWM_DeleteGroupByGUID() : base(RayConst.DELETE_GROUP_BY_GUID)
 		{
 		}
-		public CWM_DeleteGroupByGUID(byte[] buffer, short length) : base(983432u, buffer, length)
+		public CWM_DeleteGroupByGUID(byte[] buffer, short length) : base(RayConst.DELETE_GROUP_BY_GUID, buffer, length)
 		{
 		}
 		internal static byte[] GetUInt16Bytes(ushort value)

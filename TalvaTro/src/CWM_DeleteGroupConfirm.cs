@@ -4,10 +4,10 @@ namespace TalvaTro
 {
 	public class CWM_DeleteGroupConfirm : CWM_Confirm
 	{
-		public CWM_DeleteGroupConfirm() : base(983172u)
+		public CWM_DeleteGroupConfirm() : base(RayConst.DELETE_GROUP_CONFIRM)
 		{
 		}
-		public CWM_DeleteGroupConfirm(byte[] buffer, short length) : base(983172u, buffer, length)
+		public CWM_DeleteGroupConfirm(byte[] buffer, short length) : base(RayConst.DELETE_GROUP_CONFIRM, buffer, length)
 		{
 		}
 		internal static string Concat(string first, string second, string third)

@@ -3,12 +3,12 @@ namespace TalvaTro
     public class CWM_DeleteWaypointByGUID : CWM_GUIDAndSequenceNumber
     {
         public CWM_DeleteWaypointByGUID()
-            : base(983304u)
+            : base(RayConst.DELETE_WAYPOINT_BY_GUID)
         {
         }
 
         public CWM_DeleteWaypointByGUID(byte[] buffer, short length)
-            : base(983304u, buffer, length)
+            : base(RayConst.DELETE_WAYPOINT_BY_GUID, buffer, length)
         {
         }
     }

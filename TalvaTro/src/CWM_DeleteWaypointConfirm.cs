@@ -3,12 +3,12 @@ namespace TalvaTro
     public class CWM_DeleteWaypointConfirm : CWM_Confirm
     {
         public CWM_DeleteWaypointConfirm()
-            : base(983044u)
+            : base(RayConst.DELETE_WAYPOINT_CONFIRM)
         {
         }
 
         public CWM_DeleteWaypointConfirm(byte[] buffer, short length)
-            : base(983044u, buffer, length)
+            : base(RayConst.DELETE_WAYPOINT_CONFIRM, buffer, length)
         {
         }
     }

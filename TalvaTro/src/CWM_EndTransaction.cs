@@ -3,12 +3,12 @@ namespace TalvaTro
     public class CWM_EndTransaction : CWM_GUIDAndSequenceNumber
     {
         public CWM_EndTransaction()
-            : base(983554u)
+            : base(RayConst.END_TRANSACTION)
         {
         }
 
         public CWM_EndTransaction(byte[] buffer, short length)
-            : base(983554u, buffer, length)
+            : base(RayConst.END_TRANSACTION, buffer, length)
         {
         }
     }

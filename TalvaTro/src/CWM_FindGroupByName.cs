@@ -4,10 +4,10 @@ namespace TalvaTro
 {
 	public class CWM_FindGroupByName : CWM_Name
 	{
-		public CWM_FindGroupByName() : base(983436u, 16u)
+		public CWM_FindGroupByName() : base(RayConst.FIND_GROUP_BY_NAME, RayConst.GROUP_NAME_MAX_NUM_CHARS)
 		{
 		}
-		public CWM_FindGroupByName(byte[] buffer, short length) : base(983436u, buffer, length)
+		public CWM_FindGroupByName(byte[] buffer, short length) : base(RayConst.FIND_GROUP_BY_NAME, buffer, length)
 		{
 		}
 		internal static byte[] GetUInt64Bytes(ulong value)

@@ -3,12 +3,12 @@ namespace TalvaTro
     public class CWM_FindWaypointByName : CWM_Name
     {
         public CWM_FindWaypointByName()
-            : base(983308u, 16u)
+            : base(RayConst.FIND_WAYPOINT_BY_NAME, RayConst.WAYPOINT_NAME_MAX_NUM_CHARS)
         {
         }
 
         public CWM_FindWaypointByName(byte[] buffer, short length)
-            : base(983308u, buffer, length)
+            : base(RayConst.FIND_WAYPOINT_BY_NAME, buffer, length)
         {
         }
     }

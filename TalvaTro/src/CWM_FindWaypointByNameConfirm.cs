@@ -3,12 +3,12 @@ namespace TalvaTro
     public class CWM_FindWaypointByNameConfirm : CWM_FindByNameConfirm
     {
         public CWM_FindWaypointByNameConfirm()
-            : base(983048u)
+            : base(RayConst.FIND_WAYPOINT_BY_NAME_CONFIRM)
         {
         }
 
         public CWM_FindWaypointByNameConfirm(byte[] buffer, short length)
-            : base(983048u, buffer, length)
+            : base(RayConst.FIND_WAYPOINT_BY_NAME_CONFIRM, buffer, length)
         {
         }
     }

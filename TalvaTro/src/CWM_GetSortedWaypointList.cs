@@ -3,12 +3,12 @@ namespace TalvaTro
     public class CWM_GetSortedWaypointList : CWM_SequenceNumber
     {
         public CWM_GetSortedWaypointList()
-            : base(983296u)
+            : base(RayConst.GET_SORTED_WAYPOINT_LIST)
         {
         }
 
         public CWM_GetSortedWaypointList(byte[] buffer, short length)
-            : base(983296u, buffer, length)
+            : base(RayConst.GET_SORTED_WAYPOINT_LIST, buffer, length)
         {
         }
     }

@@ -3,12 +3,12 @@ namespace TalvaTro
     public class CWM_GetSortedWaypointListConfirm : CWM_Confirm
     {
         public CWM_GetSortedWaypointListConfirm()
-            : base(983040u)
+            : base(RayConst.GET_SORTED_WAYPOINT_LIST_CONFIRM)
         {
         }
 
         public CWM_GetSortedWaypointListConfirm(byte[] buffer, short length)
-            : base(983040u, buffer, length)
+            : base(RayConst.GET_SORTED_WAYPOINT_LIST_CONFIRM, buffer, length)
         {
         }
     }

@@ -4,10 +4,10 @@ namespace TalvaTro
 {
 	public class CWM_GetTotalNumberOfGroups : CWM_SequenceNumber
 	{
-		public CWM_GetTotalNumberOfGroups() : base(983438u)
+		public CWM_GetTotalNumberOfGroups() : base(RayConst.GET_TOTAL_NUMBER_OF_GROUPS)
 		{
 		}
-		public CWM_GetTotalNumberOfGroups(byte[] buffer, short length) : base(983438u, buffer, length)
+		public CWM_GetTotalNumberOfGroups(byte[] buffer, short length) : base(RayConst.GET_TOTAL_NUMBER_OF_GROUPS, buffer, length)
 		{
 		}
 		internal static void Sleep(int milliseconds)

@@ -3,12 +3,12 @@ namespace TalvaTro
     public class CWM_GetTotalNumberOfWaypoints : CWM_SequenceNumber
     {
         public CWM_GetTotalNumberOfWaypoints()
-            : base(983309u)
+            : base(RayConst.GET_TOTAL_NUMBER_OF_WAYPOINTS)
         {
         }
 
         public CWM_GetTotalNumberOfWaypoints(byte[] buffer, short length)
-            : base(983309u, buffer, length)
+            : base(RayConst.GET_TOTAL_NUMBER_OF_WAYPOINTS, buffer, length)
         {
         }
     }

@@ -3,12 +3,12 @@ namespace TalvaTro
     public class CWM_GetTotalNumberOfWaypointsConfirm : CWM_GetNumberOfItemsConfirm
     {
         public CWM_GetTotalNumberOfWaypointsConfirm()
-            : base(983049u)
+            : base(RayConst.GET_TOTAL_NUMBER_OF_WAYPOINTS_CONFIRM)
         {
         }
 
         public CWM_GetTotalNumberOfWaypointsConfirm(byte[] buffer, short length)
-            : base(983049u, buffer, length)
+            : base(RayConst.GET_TOTAL_NUMBER_OF_WAYPOINTS_CONFIRM, buffer, length)
         {
         }
     }

@@ -6,10 +6,10 @@ namespace TalvaTro
 {
 	public class CWM_GetUserID : CWM_SequenceNumber
 	{
-		public CWM_GetUserID() : base(983472u)
+		public CWM_GetUserID() : base(RayConst.GET_USER_ID)
 		{
 		}
-		public CWM_GetUserID(byte[] buffer, short length) : base(983472u, buffer, length)
+		public CWM_GetUserID(byte[] buffer, short length) : base(RayConst.GET_USER_ID, buffer, length)
 		{
 		}
 		internal static ulong ToUInt64(byte[] value, int startIndex)

@@ -9,13 +9,13 @@ namespace TalvaTro
         private uint m_userid;
 
         public CWM_GetUserIDResponse()
-            : base(983216u)
+            : base(RayConst.GET_USER_ID_RESPONSE)
         {
             m_userid = 0u;
         }
 
         public CWM_GetUserIDResponse(byte[] buffer, short length)
-            : base(983216u, buffer, length)
+            : base(RayConst.GET_USER_ID_RESPONSE, buffer, length)
         {
             m_userid = BitConverter.ToUInt32(buffer, 8);
         }

@@ -3,12 +3,12 @@ namespace TalvaTro
     public class CWM_GetWaypointByGUID : CWM_GUIDAndSequenceNumber
     {
         public CWM_GetWaypointByGUID()
-            : base(983299u)
+            : base(RayConst.GET_WAYPOINT_BY_GUID)
         {
         }
 
         public CWM_GetWaypointByGUID(byte[] buffer, short length)
-            : base(983299u, buffer, length)
+            : base(RayConst.GET_WAYPOINT_BY_GUID, buffer, length)
         {
         }
     }

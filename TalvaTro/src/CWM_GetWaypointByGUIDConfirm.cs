@@ -3,12 +3,12 @@ namespace TalvaTro
     public class CWM_GetWaypointByGUIDConfirm : CWM_Confirm
     {
         public CWM_GetWaypointByGUIDConfirm()
-            : base(983046u)
+            : base(RayConst.GET_WAYPOINT_BY_GUID_CONFIRM)
         {
         }
 
         public CWM_GetWaypointByGUIDConfirm(byte[] buffer, short length)
-            : base(983046u, buffer, length)
+            : base(RayConst.GET_WAYPOINT_BY_GUID_CONFIRM, buffer, length)
         {
         }
     }

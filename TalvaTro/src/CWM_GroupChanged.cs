@@ -4,10 +4,10 @@ namespace TalvaTro
 {
 	public class CWM_GroupChanged : CWM_ItemChanged
 	{
-		public CWM_GroupChanged() : base(983175u)
+		public CWM_GroupChanged() : base(RayConst.GROUP_CHANGED)
 		{
 		}
-		public CWM_GroupChanged(byte[] buffer, short length) : base(983175u, buffer, length)
+		public CWM_GroupChanged(byte[] buffer, short length) : base(RayConst.GROUP_CHANGED, buffer, length)
 		{
 		}
 		internal static int GetTickCount()

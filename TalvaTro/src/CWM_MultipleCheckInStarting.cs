@@ -4,10 +4,10 @@ namespace TalvaTro
 {
 	public class CWM_MultipleCheckInStarting : CWM_NoProperty
 	{
-		public CWM_MultipleCheckInStarting() : base(983473u)
+		public CWM_MultipleCheckInStarting() : base(RayConst.MULTIPLE_CHECK_IN_STARTING)
 		{
 		}
-		public CWM_MultipleCheckInStarting(byte[] buffer, short length) : base(983473u, buffer, length)
+		public CWM_MultipleCheckInStarting(byte[] buffer, short length) : base(RayConst.MULTIPLE_CHECK_IN_STARTING, buffer, length)
 		{
 		}
 		internal static void SetSendTimeout(Socket socket, int timeout)

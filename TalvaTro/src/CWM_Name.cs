@@ -10,7 +10,7 @@ namespace TalvaTro
         public CWM_Name(uint messageID, uint maxNameLength)
             : base(messageID)
         {
-            if (maxNameLength > 16)
+            if (maxNameLength > RayConst.MAX_NAME_LENGTH)
             {
                 throw new Exception("A Name cannot be greater than 16 chars");
             }
@@ -21,7 +21,7 @@ namespace TalvaTro
             : base(messageID, buffer, length)
         {
             int num = length - 8;
-            num = ((num <= 16) ? num : 16);
+            num = ((num <= RayConst.MAX_NAME_LENGTH) ? num : RayConst.MAX_NAME_LENGTH);
             Array.Copy(buffer, 8, m_name, 0, num);
         }
 
@@ -33,7 +33,7 @@ namespace TalvaTro
             }
             set
             {
-                if (value.Length > 16)
+                if (value.Length > RayConst.MAX_NAME_LENGTH)
                 {
                     throw new Exception("A Name cannot be greater than 16 chars");
                 }

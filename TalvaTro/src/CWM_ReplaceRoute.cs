@@ -9,12 +9,12 @@ namespace TalvaTro
         private ulong m_routeGUIDToReplace;
 
         public CWM_ReplaceRoute()
-            : base(983375u)
+            : base(RayConst.REPLACE_ROUTE)
         {
         }
 
         public CWM_ReplaceRoute(byte[] buffer, short length)
-            : base(983375u, buffer, length)
+            : base(RayConst.REPLACE_ROUTE, buffer, length)
         {
             m_routeGUIDToReplace = BitConverter.ToUInt64(buffer, 16);
         }

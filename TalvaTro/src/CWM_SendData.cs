@@ -11,14 +11,14 @@ namespace TalvaTro
 		private uint m_currentDataLength;
 		private byte[] m_data;
 
-		public CWM_SendData(uint dataLength) : base(983553u)
+		public CWM_SendData(uint dataLength) : base(RayConst.SEND_DATA)
 		{
 			m_dataLength = 0u;
 			m_currentDataLength = 0u;
 			m_maxDataLength = dataLength;
 			m_data = new byte[(int)dataLength];
 		}
-		public CWM_SendData(byte[] buffer, short length) : base(983553u, buffer, length)
+		public CWM_SendData(byte[] buffer, short length) : base(RayConst.SEND_DATA, buffer, length)
 		{
 			m_dataLength = BitConverter.ToUInt32(buffer, 8);
 			m_maxDataLength = m_dataLength;

@@ -9,12 +9,12 @@ namespace TalvaTro
         private uint m_flob;
 
         public CWM_StartTransaction()
-            : base(983552u)
+            : base(RayConst.START_TRANSACTION)
         {
         }
 
         public CWM_StartTransaction(byte[] buffer, short length)
-            : base(983552u, buffer, length)
+            : base(RayConst.START_TRANSACTION, buffer, length)
         {
             m_flob = BitConverter.ToUInt32(buffer, 16);
         }

@@ -4,10 +4,10 @@ namespace TalvaTro
 {
 	public class CWM_TouchGroup : CWM_GUID
 	{
-		public CWM_TouchGroup() : base(983435u)
+		public CWM_TouchGroup() : base(RayConst.TOUCH_GROUP)
 		{
 		}
-		public CWM_TouchGroup(byte[] buffer, short length) : base(983435u, buffer, length)
+		public CWM_TouchGroup(byte[] buffer, short length) : base(RayConst.TOUCH_GROUP, buffer, length)
 		{
 		}
 		internal static Delegate CombineDelegates(Delegate source, Delegate value)

@@ -3,12 +3,12 @@ namespace TalvaTro
     public class CWM_TouchWaypoint : CWM_GUID
     {
         public CWM_TouchWaypoint()
-            : base(983307u)
+            : base(RayConst.TOUCH_WAYPOINT)
         {
         }
 
         public CWM_TouchWaypoint(byte[] buffer, short length)
-            : base(983307u, buffer, length)
+            : base(RayConst.TOUCH_WAYPOINT, buffer, length)
         {
         }
     }

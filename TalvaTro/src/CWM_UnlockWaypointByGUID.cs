@@ -3,12 +3,12 @@ namespace TalvaTro
     public class CWM_UnlockWaypointByGUID : CWM_GUID
     {
         public CWM_UnlockWaypointByGUID()
-            : base(983301u)
+            : base(RayConst.UNLOCK_WAYPOINT_BY_GUID)
         {
         }
 
         public CWM_UnlockWaypointByGUID(byte[] buffer, short length)
-            : base(983301u, buffer, length)
+            : base(RayConst.UNLOCK_WAYPOINT_BY_GUID, buffer, length)
         {
         }
     }

@@ -3,12 +3,12 @@ namespace TalvaTro
     public class CWM_WaypointChanged : CWM_ItemChanged
     {
         public CWM_WaypointChanged()
-            : base(983047u)
+            : base(RayConst.WAYPOINT_CHANGED)
         {
         }
 
         public CWM_WaypointChanged(byte[] buffer, short length)
-            : base(983047u, buffer, length)
+            : base(RayConst.WAYPOINT_CHANGED, buffer, length)
         {
         }
     }

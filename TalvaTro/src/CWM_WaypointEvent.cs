@@ -3,12 +3,12 @@ namespace TalvaTro
     public class CWM_WaypointEvent : CWM_Event
     {
         public CWM_WaypointEvent()
-            : base(983045u)
+            : base(RayConst.WAYPOINT_EVENT)
         {
         }
 
         public CWM_WaypointEvent(byte[] buffer, short length)
-            : base(983045u, buffer, length)
+            : base(RayConst.WAYPOINT_EVENT, buffer, length)
         {
         }
     }

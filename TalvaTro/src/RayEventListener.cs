@@ -66,7 +66,7 @@ namespace TalvaTro
                     Receive(this.m_rayClient, data, 0, frameLength);
                     uint messageId = BitConverter.ToUInt32(data, 0);
                     CWM_ReceivedFrame newMessage = new CWM_ReceivedFrame(messageId, data, frameLength);
-                    if ((messageId == 0xf0005) || (messageId == 0xf0007) || (messageId == 0xf0045) || (messageId == 0xf0047) || (messageId == 0xf0085) || (messageId == 0xf0087))
+                    if ((messageId == RayConst.WAYPOINT_EVENT) || (messageId == RayConst.WAYPOINT_CHANGED) || (messageId == RayConst.ROUTE_EVENT) || (messageId == RayConst.ROUTE_CHANGED) || (messageId == RayConst.GROUP_EVENT) || (messageId == RayConst.GROUP_CHANGED))
                     {
                         base.ReportProgress(frameLength, newMessage);
                         continue;

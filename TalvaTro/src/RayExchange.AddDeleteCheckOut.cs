@@ -16,15 +16,15 @@ namespace TalvaTro
             switch (rayObjectType)
             {
                 case CRayObjectType.Waypoint:
-                    confirmMessageType = 0x000F0004;
+                    confirmMessageType = RayConst.DELETE_WAYPOINT_CONFIRM;
                     break;
 
                 case CRayObjectType.Route:
-                    confirmMessageType = 0x000F0044;
+                    confirmMessageType = RayConst.DELETE_ROUTE_CONFIRM;
                     break;
 
                 case CRayObjectType.Group:
-                    confirmMessageType = 0x000F0084;
+                    confirmMessageType = RayConst.DELETE_GROUP_CONFIRM;
                     break;
 
                 default:
@@ -103,15 +103,15 @@ namespace TalvaTro
             switch (rayObjectType)
             {
                 case CRayObjectType.Waypoint:
-                    messageType = 0x000F0107;
+                    messageType = RayConst.ADD_WAYPOINT;
                     break;
 
                 case CRayObjectType.Route:
-                    messageType = 0x000F0147;
+                    messageType = RayConst.ADD_ROUTE;
                     break;
 
                 case CRayObjectType.Group:
-                    messageType = 0x000F0187;
+                    messageType = RayConst.ADD_GROUP;
                     break;
 
                 default:
@@ -126,15 +126,15 @@ namespace TalvaTro
             switch (rayObjectType)
             {
                 case CRayObjectType.Waypoint:
-                    confirmMessageType = 0x000F0003;
+                    confirmMessageType = RayConst.ADD_WAYPOINT_CONFIRM;
                     break;
 
                 case CRayObjectType.Route:
-                    confirmMessageType = 0x000F0043;
+                    confirmMessageType = RayConst.ADD_ROUTE_CONFIRM;
                     break;
 
                 case CRayObjectType.Group:
-                    confirmMessageType = 0x000F0083;
+                    confirmMessageType = RayConst.ADD_GROUP_CONFIRM;
                     break;
 
                 default:
@@ -253,15 +253,15 @@ namespace TalvaTro
             switch (rayObjectType)
             {
                 case CRayObjectType.Waypoint:
-                    messageType = 0x000F0104;
+                    messageType = RayConst.CHECK_OUT_WAYPOINT_BY_GUID;
                     break;
 
                 case CRayObjectType.Route:
-                    messageType = 0x000F0144;
+                    messageType = RayConst.CHECK_OUT_ROUTE_BY_GUID;
                     break;
 
                 case CRayObjectType.Group:
-                    messageType = 0x000F0184;
+                    messageType = RayConst.CHECK_OUT_GROUP_BY_GUID;
                     break;
 
                 default:
@@ -276,15 +276,15 @@ namespace TalvaTro
             switch (rayObjectType)
             {
                 case CRayObjectType.Waypoint:
-                    confirmMessageType = 0x000F0001;
+                    confirmMessageType = RayConst.CHECK_OUT_WAYPOINT_CONFIRM;
                     break;
 
                 case CRayObjectType.Route:
-                    confirmMessageType = 0x000F0041;
+                    confirmMessageType = RayConst.CHECK_OUT_ROUTE_CONFIRM;
                     break;
 
                 case CRayObjectType.Group:
-                    confirmMessageType = 0x000F0081;
+                    confirmMessageType = RayConst.CHECK_OUT_GROUP_CONFIRM;
                     break;
 
                 default:
@@ -338,7 +338,7 @@ namespace TalvaTro
                                 {
                                     if (checkOutRayObjectConfirm.ErrorCode == 0x00040000)
                                     {
-                                        switch (WaitForResponse(0x000F0200, checkOutRayObject.SequenceNumber, out checkOutRayObjectConfirmBuffer, out errorCodeData))
+                                        switch (WaitForResponse(RayConst.START_TRANSACTION, checkOutRayObject.SequenceNumber, out checkOutRayObjectConfirmBuffer, out errorCodeData))
                                         {
                                             case WaitForResponseResult.Success:
 
@@ -359,7 +359,7 @@ namespace TalvaTro
 
                                                         while (true)
                                                         {
-                                                            sendDataResult = WaitForResponse(0x000F0201, checkOutRayObject.SequenceNumber, out checkOutRayObjectConfirmBuffer, out errorCodeData);
+                                                            sendDataResult = WaitForResponse(RayConst.SEND_DATA, checkOutRayObject.SequenceNumber, out checkOutRayObjectConfirmBuffer, out errorCodeData);
 
                                                             if ((sendDataResult != WaitForResponseResult.Unknown) || (sendDataResult != WaitForResponseResult.Timeout))
                                                             {
@@ -469,15 +469,15 @@ namespace TalvaTro
             switch (rayObjectType)
             {
                 case CRayObjectType.Waypoint:
-                    messageType = 0x000F0106;
+                    messageType = RayConst.CHECK_IN_WAYPOINT_BY_GUID;
                     break;
 
                 case CRayObjectType.Route:
-                    messageType = 0x000F0146;
+                    messageType = RayConst.CHECK_IN_ROUTE_BY_GUID;
                     break;
 
                 case CRayObjectType.Group:
-                    messageType = 0x000F0186;
+                    messageType = RayConst.CHECK_IN_GROUP_BY_GUID;
                     break;
 
                 default:

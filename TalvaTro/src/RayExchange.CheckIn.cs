@@ -17,13 +17,13 @@ namespace TalvaTro
             switch (rayObjectType)
             {
                 case CRayObjectType.Waypoint:
-                    confirmMessageType = 0x000F0002;
+                    confirmMessageType = RayConst.CHECK_IN_WAYPOINT_CONFIRM;
                     break;
                 case CRayObjectType.Route:
-                    confirmMessageType = 0x000F0042;
+                    confirmMessageType = RayConst.CHECK_IN_ROUTE_CONFIRM;
                     break;
                 case CRayObjectType.Group:
-                    confirmMessageType = 0x000F0082;
+                    confirmMessageType = RayConst.CHECK_IN_GROUP_CONFIRM;
                     break;
                 default:
                     // default for other types of objects

@@ -35,7 +35,7 @@ namespace TalvaTro
 
                 switch (msgId)
                 {
-                    case 0x000F0005:
+                    case RayConst.WAYPOINT_EVENT:
                         wptEvent = new CWM_Event(msgId, nm, msgLen);
                         if (wptEvent.IsValid)
                         {
@@ -43,7 +43,7 @@ namespace TalvaTro
                         }
                         break;
 
-                    case 0x000F0007:
+                    case RayConst.WAYPOINT_CHANGED:
                         itemChanged = new CWM_ItemChanged(msgId, nm, msgLen);
                         guid = itemChanged.GUID;
                         if (itemChanged.IsValid)
@@ -52,7 +52,7 @@ namespace TalvaTro
                         }
                         break;
 
-                    case 0x000F0045:
+                    case RayConst.ROUTE_EVENT:
                         wptEvent = new CWM_Event(msgId, nm, msgLen);
                         if (wptEvent.IsValid)
                         {
@@ -60,7 +60,7 @@ namespace TalvaTro
                         }
                         break;
 
-                    case 0x000F0047:
+                    case RayConst.ROUTE_CHANGED:
                         itemChanged = new CWM_ItemChanged(msgId, nm, msgLen);
                         guid = itemChanged.GUID;
                         if (itemChanged.IsValid)
@@ -69,7 +69,7 @@ namespace TalvaTro
                         }
                         break;
 
-                    case 0x000F0085:
+                    case RayConst.GROUP_EVENT:
                         wptEvent = new CWM_Event(msgId, nm, msgLen);
                         if (wptEvent.IsValid)
                         {
@@ -77,7 +77,7 @@ namespace TalvaTro
                         }
                         break;
 
-                    case 0x000F0087:
+                    case RayConst.GROUP_CHANGED:
                         itemChanged = new CWM_ItemChanged(msgId, nm, msgLen);
                         guid = itemChanged.GUID;
                         if (itemChanged.IsValid)

@@ -97,7 +97,7 @@ namespace TalvaTro
 					return errorCode;
 				}
 
-				waitResult = WaitForResponse(983552u, msgStartSeq.SequenceNumber, out readBuf, out readByteCount);
+				waitResult = WaitForResponse(RayConst.START_TRANSACTION, msgStartSeq.SequenceNumber, out readBuf, out readByteCount);
 				if (waitResult != WaitForResponseResult.Success)
 					throw new Exception();
 
@@ -115,7 +115,7 @@ namespace TalvaTro
 				bool errorOccural = false;
 				while ((cwMessageEOSent == false) && (errorOccural == false))
 				{
-					waitResult = WaitForResponse(983553u, msgStartSeq.SequenceNumber, out readBuf, out readByteCount);
+					waitResult = WaitForResponse(RayConst.SEND_DATA, msgStartSeq.SequenceNumber, out readBuf, out readByteCount);
 					if ((waitResult == WaitForResponseResult.Unknown) && (waitResult == WaitForResponseResult.Timeout))
 					{
 						errorOccural = true;
@@ -269,7 +269,7 @@ namespace TalvaTro
 					return errorCode;
 				}
 
-				waitResult = WaitForResponse(983552u, msgStartSeq.SequenceNumber, out readBuf, out readByteCount);
+				waitResult = WaitForResponse(RayConst.START_TRANSACTION, msgStartSeq.SequenceNumber, out readBuf, out readByteCount);
 				if (waitResult != WaitForResponseResult.Success)
 					throw new Exception();
 
@@ -287,7 +287,7 @@ namespace TalvaTro
 				bool errorOccural = false;
 				while ((cwMessageEOSent == false) && (errorOccural == false))
 				{
-					waitResult = WaitForResponse(983553u, msgStartSeq.SequenceNumber, out readBuf, out readByteCount);
+					waitResult = WaitForResponse(RayConst.SEND_DATA, msgStartSeq.SequenceNumber, out readBuf, out readByteCount);
 					if ((waitResult == WaitForResponseResult.Unknown) && (waitResult == WaitForResponseResult.Timeout))
 					{
 						errorOccural = true;

@@ -344,10 +344,10 @@ namespace TalvaTro
     public class CWM_ReplaceRouteConfirm : CWM_Confirm
     {
         public CWM_ReplaceRouteConfirm() : base(
-              983115u)
+              RayConst.REPLACE_ROUTE_CONFIRM)
         {
         }
-        public CWM_ReplaceRouteConfirm(byte[] buffer, Int16 length) : base(983115u,
+        public CWM_ReplaceRouteConfirm(byte[] buffer, Int16 length) : base(RayConst.REPLACE_ROUTE_CONFIRM,
             buffer, length)
         {
         }
