@@ -42,7 +42,7 @@ namespace TalvaTro
         public CWM_Confirm(UInt32 messageID)
             : base(messageID)
         {
-            m_errorCode = 0x00040000u;
+            m_errorCode = RayConst.S_RAY_OK;
         }
 
         /// <summary>

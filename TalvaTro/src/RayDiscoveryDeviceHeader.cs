@@ -93,7 +93,7 @@ namespace TalvaTro
 
         public static RayDiscoveryDeviceHeader CreateInstance(byte[] data)
         {
-            if (data.Length >= 52 && (data[0] == 1 || data[0] == 2))
+            if (data.Length >= RayConst.RAY_DISCOVERY_DEVICE_HEADER_LEN && (data[0] == RayConst.RAY_DISCOVERY_DEVICE_MSG_ID1 || data[0] == RayConst.RAY_DISCOVERY_DEVICE_MSG_ID2))
             {
                 bool reverseBytes = !BitConverter.IsLittleEndian;
                 int curpos = 4;

@@ -27,7 +27,7 @@ namespace TalvaTro
             try
             {
                 udpSocket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
-                mGroupEP = new IPEndPoint(intAddress, 5800);
+                mGroupEP = new IPEndPoint(intAddress, RayConst.listenPort);
                 udpSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, 1);
                 udpSocket.Bind(mGroupEP);
                 if (Environment.OSVersion.Platform == PlatformID.Win32NT) // a Windows-only option
@@ -47,21 +47,21 @@ namespace TalvaTro
                         runforever = true;
                         udpSocket.Receive(buffer);
                         bool received = buffer.Length != 0;
-                        if (received && (buffer[0] == 0 || buffer[0] == 1 || buffer[0] == 2))
+                        if (received && (buffer[0] == RayConst.RAY_DISCOVERY_SERVICE_MSG_ID || buffer[0] == RayConst.RAY_DISCOVERY_DEVICE_MSG_ID1 || buffer[0] == RayConst.RAY_DISCOVERY_DEVICE_MSG_ID2))
                         {
-                            if (buffer[0] == 1)
+                            if (buffer[0] == RayConst.RAY_DISCOVERY_DEVICE_MSG_ID1)
                             {
                                 // avoid v2 discovery in the same v1 version machines
-                                if (buffer.Length >= 52 && v2Tries++ > MaxV2Tries && !inDiscovery)
+                                if (buffer.Length >= RayConst.RAY_DISCOVERY_DEVICE_HEADER_LEN && v2Tries++ > MaxV2Tries && !inDiscovery)
                                 {
                                     deviceHeader = RayDiscoveryDeviceHeader.CreateInstance(buffer);
                                     runforever = false;
                                     ReportProgress(1, deviceHeader);
                                 }
                             }
-                            else if (buffer[0] == 2)
+                            else if (buffer[0] == RayConst.RAY_DISCOVERY_DEVICE_MSG_ID2)
                             {
-                                if (buffer.Length >= 52)
+                                if (buffer.Length >= RayConst.RAY_DISCOVERY_DEVICE_HEADER_LEN)
                                 {
                                     inDiscovery = true;
                                     deviceHeader = RayDiscoveryDeviceHeader.CreateInstance(buffer);
@@ -69,7 +69,7 @@ namespace TalvaTro
                                     ReportProgress(1, deviceHeader);
                                 }
                             }
-                            else if (buffer[8] == 15 && buffer.Length >= 20)
+                            else if (buffer[8] == RayConst.RAY_DISCOVERY_WAYPOINT_SERVICE_ID && buffer.Length >= RayConst.RAY_DISCOVERY_SERVICE_HEADER_LEN)
                             {
                                 serviceHeader = RayDiscoveryServiceHeader.CreateInstance(buffer, RayConst.RayServiceMessageFormat.rsmfCTCPServiceInfo);
                                 runforever = false;

@@ -36,7 +36,7 @@ namespace TalvaTro
 
         public uint DeleteRayObjectByGUID(CRayObjectType rayObjectType, ulong rayGUID)
         {
-            uint errorCode = 0x80040001;
+            uint errorCode = RayConst.E_RAY_FAIL;
             Socket rayClient;
 
             CWM_GUIDAndSequenceNumber deleteRayObject;
@@ -78,12 +78,12 @@ namespace TalvaTro
                                 }
                                 else
                                 {
-                                    errorCode = 0x80040001;
+                                    errorCode = RayConst.E_RAY_FAIL;
                                 }
                                 break;
 
                             default:
-                                errorCode = 0x80040001;
+                                errorCode = RayConst.E_RAY_FAIL;
                                 break;
                         }
                     }
@@ -91,7 +91,7 @@ namespace TalvaTro
             }
             catch
             {
-                errorCode = 0x80040001;
+                errorCode = RayConst.E_RAY_FAIL;
             }
 
             return errorCode;
@@ -146,7 +146,7 @@ namespace TalvaTro
 
         public uint AddRayObject(CRayObject rayObject)
         {
-            uint errorCode = 0x80040001;
+            uint errorCode = RayConst.E_RAY_FAIL;
             Socket rayClient;
 
             CWM_GUIDAndSequenceNumber addRayObject;
@@ -228,12 +228,12 @@ namespace TalvaTro
                                     }
                                     else
                                     {
-                                        errorCode = 0x80040001;
+                                        errorCode = RayConst.E_RAY_FAIL;
                                     }
                                     break;
 
                                 default:
-                                    errorCode = 0x80040001;
+                                    errorCode = RayConst.E_RAY_FAIL;
                                     break;
                             }
                         }
@@ -242,7 +242,7 @@ namespace TalvaTro
             }
             catch
             {
-                errorCode = 0x80040001;
+                errorCode = RayConst.E_RAY_FAIL;
             }
 
             return errorCode;
@@ -296,7 +296,7 @@ namespace TalvaTro
 
         public uint CheckOutRayObjectByGUID(uint userID, ulong rayGUID, CRayObjectType rayObjectType, out CRayObject rayObject)
         {
-            uint errorCode = 0x80040001;
+            uint errorCode = RayConst.E_RAY_FAIL;
             Socket rayClient;
             rayObject = null;
 
@@ -336,7 +336,7 @@ namespace TalvaTro
                                 checkOutRayObjectConfirm = new CWM_Confirm(checkOutRayObjectConfirmMessageType, checkOutRayObjectConfirmBuffer, (Int16)errorCodeData);
                                 if (checkOutRayObjectConfirm.IsValid)
                                 {
-                                    if (checkOutRayObjectConfirm.ErrorCode == 0x00040000)
+                                    if (checkOutRayObjectConfirm.ErrorCode == RayConst.S_RAY_OK)
                                     {
                                         switch (WaitForResponse(RayConst.START_TRANSACTION, checkOutRayObject.SequenceNumber, out checkOutRayObjectConfirmBuffer, out errorCodeData))
                                         {
@@ -351,7 +351,7 @@ namespace TalvaTro
                                                     {
                                                         CWM_SendDataRayObject checkOutRayObjectData;
 
-                                                        checkOutRayObjectData = new CWM_SendDataRayObject(0x00008000u);
+                                                        checkOutRayObjectData = new CWM_SendDataRayObject(RayExchange.MaxDataLen);
 
                                                         bool sentCheckOutRayObjectDataReceived = false;
                                                         bool receivedStartTransactionTimeout = false;
@@ -420,7 +420,7 @@ namespace TalvaTro
                                                         if (!receivedStartTransactionTimeout)
                                                         {
                                                             rayObject = checkOutRayObjectData.GetRayObject(rayGUID, rayObjectType);
-                                                            errorCode = 0x00040000;
+                                                            errorCode = RayConst.S_RAY_OK;
                                                         }
                                                     }
                                                 }
@@ -437,12 +437,12 @@ namespace TalvaTro
                                 }
                                 else
                                 {
-                                    errorCode = 0x80040001;
+                                    errorCode = RayConst.E_RAY_FAIL;
                                 }
                                 break;
 
                             default:
-                                errorCode = 0x80040001;
+                                errorCode = RayConst.E_RAY_FAIL;
                                 break;
                         }
                     }
@@ -450,7 +450,7 @@ namespace TalvaTro
             }
             catch
             {
-                errorCode = 0x80040001;
+                errorCode = RayConst.E_RAY_FAIL;
             }
 
             return errorCode;

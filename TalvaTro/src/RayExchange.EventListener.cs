@@ -182,7 +182,7 @@ namespace TalvaTro
 
             while (!mFound)
             {
-                if (Environment.TickCount > (startTime + 5000))
+                if (Environment.TickCount > (startTime + ReceiveTimeout))
                 {
                     dRes = WaitForResponseResult.Timeout;
                     break;

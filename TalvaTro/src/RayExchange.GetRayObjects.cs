@@ -37,8 +37,8 @@ namespace TalvaTro
 			// Create a structured CWM_StartTransaction message
 			CWM_StartTransaction msgStart = new CWM_StartTransaction();
 			msgStart.SequenceNumber = msgStartSeq.SequenceNumber;
-			msgStart.GUID = 1234567890ul;
-			msgStart.FLOB = 26u;
+			msgStart.GUID = RayConst.SORT_RAYGUID;
+			msgStart.FLOB = RayConst.FLOB_TYPE_SORT_PARAMETERS;
 			byte[] startBuf = msgStart.Buffer();
 
 			// Create a structured CWM_SendDataSortCriteria message
@@ -49,7 +49,7 @@ namespace TalvaTro
 			// Create a structured CWM_EndTransaction message
 			CWM_EndTransaction msgEnd = new CWM_EndTransaction();
 			msgEnd.SequenceNumber = msgStartSeq.SequenceNumber;
-			msgEnd.GUID = 1234567890ul;
+			msgEnd.GUID = RayConst.SORT_RAYGUID;
 			byte[] endBuf = msgEnd.Buffer();
 
 			readBuf = null;
@@ -104,7 +104,7 @@ namespace TalvaTro
 				CWM_StartTransaction msgStartConfirm = new CWM_StartTransaction(readBuf, (short)readByteCount);
 				if (msgStartConfirm.IsValid == false)
 					throw new Exception();
-				if (msgStartConfirm.FLOB != 25u)
+				if (msgStartConfirm.FLOB != RayConst.GUID_LIST)
 					throw new Exception();
 
 				// List of waypoints is actually distributed trough 1 CWM_SendData();

@@ -32,16 +32,16 @@ namespace TalvaTro
         /// <returns>Error code</returns>
         public uint DeleteWaypointFromGroup(ulong waypointGuid, ulong groupGuid)
         {
-            uint result = 0x80040001u;
+            uint result = RayConst.E_RAY_FAIL;
             CRayObject rayObj = null;
 
             result = GetRayObjectByGUID(waypointGuid, CRayObjectType.Waypoint, out rayObj);
-            if (result == 0x00040000u)
+            if (result == RayConst.S_RAY_OK)
             {
                 if (rayObj != null)
                 {
                     result = GetRayObjectByGUID(groupGuid, CRayObjectType.Group, out rayObj);
-                    if (result == 0x00040000u)
+                    if (result == RayConst.S_RAY_OK)
                     {
                         if (rayObj != null)
                         {
@@ -64,7 +64,7 @@ namespace TalvaTro
                                     wpList = RayUtils.RemoveAt(group.GrpWaypointList, index);
 
                                 result = CheckOutRayObjectByGUID(groupGuid, CRayObjectType.Group, out rayObj, true);
-                                if (result == 0x00040000u)
+                                if (result == RayConst.S_RAY_OK)
                                 {
                                     if (rayObj != null)
                                     {
@@ -80,7 +80,7 @@ namespace TalvaTro
                                 }
                             }
                             else
-                                result = 0x80040001u;
+                                result = RayConst.E_RAY_FAIL;
                         }
                     }
                 }

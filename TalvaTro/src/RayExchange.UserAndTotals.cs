@@ -89,110 +89,110 @@ namespace TalvaTro
         public string GetRayMessageErrorMessage(uint errCode)
         {
             string message;
-            if (errCode > 0x00040000)
+            if (errCode > RayConst.S_RAY_OK)
             {
                 switch (errCode)
                 {
-                    case 0x80040001:
+                    case RayConst.E_RAY_FAIL:
                         message = RayConst.ERD_E_RAY_FAIL;
                         break;
-                    case 0x00040002:
+                    case RayConst.S_RAY_NOTIMPL:
                         message = RayConst.ERD_S_RAY_NOTIMPL;
                         break;
-                    case 0x80040003:
+                    case RayConst.E_RAY_INVALIDARG:
                         message = RayConst.ERD_E_RAY_INVALIDARG;
                         break;
-                    case 0x80040004:
+                    case RayConst.E_RAY_POINTER:
                         message = RayConst.ERD_E_RAY_POINTER;
                         break;
-                    case 0x80040005:
+                    case RayConst.E_RAY_NOINTERFACE:
                         message = RayConst.ERD_E_RAY_NOINTERFACE;
                         break;
-                    case 0x80040006:
+                    case RayConst.E_RAY_OUTOFMEMORY:
                         message = RayConst.ERD_E_RAY_OUTOFMEMORY;
                         break;
-                    case 0x80040007:
+                    case RayConst.E_RAY_NOTIMPL:
                         message = RayConst.ERD_E_RAY_NOTIMPL;
                         break;
-                    case 0x80040B01:
+                    case RayConst.W_WAYPOINT_ITEM_LOCKRD:
                         message = RayConst.ERD_W_WAYPOINT_ITEM_LOCKRD;
                         break;
-                    case 0x80040B02:
+                    case RayConst.W_WAYPOINT_ITEM_NOT_LOCKED:
                         message = RayConst.ERD_W_WAYPOINT_ITEM_NOT_LOCKED;
                         break;
-                    case 0x80040B03:
+                    case RayConst.W_WAYPOINT_ITEM_NOT_FOUND:
                         message = RayConst.ERD_W_WAYPOINT_ITEM_NOT_FOUND;
                         break;
-                    case 0x80040B04:
+                    case RayConst.W_WAYPOINT_ITEM_ALREADY_IN_LIST:
                         message = RayConst.ERD_W_WAYPOINT_ITEM_ALREADY_IN_LIST;
                         break;
-                    case 0x80040B05:
+                    case RayConst.W_WAYPOINT_ITEM_NOT_VALID:
                         message = RayConst.ERD_W_WAYPOINT_ITEM_NOT_VALID;
                         break;
-                    case 0x80040B06:
+                    case RayConst.W_WAYPOINT_WAYPOINT_USED:
                         message = RayConst.ERD_W_WAYPOINT_WAYPOINT_USED;
                         break;
-                    case 0x80040B07:
+                    case RayConst.W_WAYPOINT_LIST_LOCKED:
                         message = RayConst.ERD_W_WAYPOINT_LIST_LOCKED;
                         break;
-                    case 0x80040B08:
+                    case RayConst.W_WAYPOINT_LIST_ALREADY_LOCKED:
                         message = RayConst.ERD_W_WAYPOINT_LIST_ALREADY_LOCKED;
                         break;
-                    case 0x80040B09:
+                    case RayConst.W_WAYPOINT_LIST_NOT_LOCKED:
                         message = RayConst.ERD_W_WAYPOINT_LIST_NOT_LOCKED;
                         break;
-                    case 0x80040B10:
+                    case RayConst.E_WAYPOINT_REMOTE_TIMEOUT:
                         message = RayConst.ERD_E_WAYPOINT_REMOTE_TIMEOUT;
                         break;
-                    case 0x80040B11:
+                    case RayConst.E_WAYPOINT_INVALID_MESSAGE:
                         message = RayConst.ERD_E_WAYPOINT_INVALID_MESSAGE;
                         break;
-                    case 0x80040B12:
+                    case RayConst.E_WAYPOINT_INDEX_OUT_OF_RANGE:
                         message = RayConst.ERD_E_WAYPOINT_INDEX_OUT_OF_RANGE;
                         break;
-                    case 0x80040B13:
+                    case RayConst.W_WAYPOINT_END_OF_ROUTE:
                         message = RayConst.ERD_W_WAYPOINT_END_OF_ROUTE;
                         break;
-                    case 0x80040B14:
+                    case RayConst.W_WAYPOINT_ITEM_LOCKED_BY_ANOTHER_USER:
                         message = RayConst.ERD_W_WAYPOINT_ITEM_LOCKED_BY_ANOTHER_USER;
                         break;
-                    case 0x80040B15:
+                    case RayConst.W_WAYPOINT_NOT_IN_GROUP:
                         message = RayConst.ERD_W_WAYPOINT_NOT_IN_GROUP;
                         break;
-                    case 0x80040B16:
+                    case RayConst.E_WAYPOINT_UNKNOWN_SORT_TYPE:
                         message = RayConst.ERD_E_WAYPOINT_UNKNOWN_SORT_TYPE;
                         break;
-                    case 0x80040B17:
+                    case RayConst.W_WAYPOINT_ROUTE_TOO_SHORT:
                         message = RayConst.ERD_W_WAYPOINT_ROUTE_TOO_SHORT;
                         break;
-                    case 0x80040B18:
+                    case RayConst.W_WAYPOINT_NAME_NOT_UNIQUE:
                         message = RayConst.ERD_W_WAYPOINT_NAME_NOT_UNIQUE;
                         break;
-                    case 0x80040B19:
+                    case RayConst.W_WAYPOINT_ROUTE_FULL:
                         message = RayConst.ERD_W_WAYPOINT_ROUTE_FULL;
                         break;
-                    case 0x80040B20:
+                    case RayConst.W_WAYPOINT_ALREADY_IN_A_GROUP:
                         message = RayConst.ERD_W_WAYPOINT_ALREADY_IN_A_GROUP;
                         break;
-                    case 0x80040B21:
+                    case RayConst.W_WAYPOINT_ALREADY_IN_ROUTE:
                         message = RayConst.ERD_W_WAYPOINT_ALREADY_IN_ROUTE;
                         break;
-                    case 0x80040B22:
+                    case RayConst.E_WAYPOINT_UNKNOWN_INTERFACE:
                         message = RayConst.ERD_E_WAYPOINT_UNKNOWN_INTERFACE;
                         break;
-                    case 0x80040B23:
+                    case RayConst.W_WAYPOINT_STORAGE_FULL:
                         message = RayConst.ERD_W_WAYPOINT_STORAGE_FULL;
                         break;
-                    case 0x80040B24:
+                    case RayConst.S_WAYPOINT_DUPLICATE_REMOVED:
                         message = RayConst.ERD_S_WAYPOINT_DUPLICATE_REMOVED;
                         break;
-                    case 0x80040B25:
+                    case RayConst.E_WAYPOINT_STOPPED_SAVING_WAYPOINTS:
                         message = RayConst.ERD_E_WAYPOINT_STOPPED_SAVING_WAYPOINTS;
                         break;
-                    case 0x80040B26:
+                    case RayConst.E_WAYPOINT_STOPPED_RECEIVING_WAYPOINTS:
                         message = RayConst.ERD_E_WAYPOINT_STOPPED_RECEIVING_WAYPOINTS;
                         break;
-                    case 0x80040B27:
+                    case RayConst.E_WAYPOINT_LOAD_CALLBACK_NO_MATCH:
                         message = RayConst.ERD_E_WAYPOINT_LOAD_CALLBACK_NO_MATCH;
                         break;
                     default:
@@ -237,15 +237,15 @@ namespace TalvaTro
             switch (rayObjectType)
             {
                 case CRayObjectType.Waypoint:
-                    flobTypeResult = 1;
+                    flobTypeResult = RayConst.FLOB_TYPE_WAYPOINT;
                     break;
 
                 case CRayObjectType.Route:
-                    flobTypeResult = 2;
+                    flobTypeResult = RayConst.FLOB_TYPE_ROUTE;
                     break;
 
                 case CRayObjectType.Group:
-                    flobTypeResult = 3;
+                    flobTypeResult = RayConst.FLOB_TYPE_GROUP;
                     break;
             }
 

@@ -30,9 +30,9 @@ namespace TalvaTro
 
         public static RayDiscoveryServiceHeader CreateInstance(byte[] data, RayConst.RayServiceMessageFormat serviceFormat)
         {
-            if (data.Length >= 20)
+            if (data.Length >= RayConst.RAY_DISCOVERY_SERVICE_HEADER_LEN)
             {
-                if (data[0] == 0)
+                if (data[0] == RayConst.RAY_DISCOVERY_SERVICE_MSG_ID)
                 {
                     bool swapBytes = !BitConverter.IsLittleEndian;
 

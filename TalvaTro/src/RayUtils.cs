@@ -542,13 +542,13 @@ namespace TalvaTro
 
         public static double TrackPointLatitude(int north)
         {
-            double northDeg = phi_iterate_merc(WGS84, north / 107.1709342) * 180.0 / Math.PI;
+            double northDeg = phi_iterate_merc(WGS84, north / FSH_LAT_SCALE) * PI_DEG / Math.PI;
 
             return northDeg;
         }
         public static double TrackPointLongitude(int east)
         {
-            double eastDeg = east / 2147483647.0 * 180.0;
+            double eastDeg = east / FSH_LON_SCALE * PI_DEG;
 
             return eastDeg;
         }
