@@ -12,12 +12,12 @@ namespace TalvaTro
     public class CWM_GetGroupByGUID : CWM_GUIDAndSequenceNumber
     {
         public CWM_GetGroupByGUID() : base(
-              (uint)RayConst.GET_GROUP_BY_GUID)
+              RayConst.GET_GROUP_BY_GUID)
         {
         }
 
         public CWM_GetGroupByGUID(byte[] buffer, Int16 length)
-            : base((uint)RayConst.GET_GROUP_BY_GUID, buffer, length)
+            : base(RayConst.GET_GROUP_BY_GUID, buffer, length)
         {
     }
 
@@ -29,11 +29,11 @@ namespace TalvaTro
     public class CWM_CheckOutGroupByGUID : CWM_GUIDSequenceNumberAndUserID
     {
         public CWM_CheckOutGroupByGUID() : base(
-              (uint)RayConst.CHECK_OUT_GROUP_BY_GUID)
+              RayConst.CHECK_OUT_GROUP_BY_GUID)
         {
         }
 
-        public CWM_CheckOutGroupByGUID(byte[] buffer, Int16 length) : base((uint)RayConst.CHECK_OUT_GROUP_BY_GUID, buffer, length)
+        public CWM_CheckOutGroupByGUID(byte[] buffer, Int16 length) : base(RayConst.CHECK_OUT_GROUP_BY_GUID, buffer, length)
         {
         }
 
@@ -47,10 +47,10 @@ namespace TalvaTro
     public class CWM_UnlockGroupByGUID : CWM_GUID
     {
         public CWM_UnlockGroupByGUID() : base(
-              (uint)RayConst.UNLOCK_GROUP_BY_GUID)
+              RayConst.UNLOCK_GROUP_BY_GUID)
         {
         }
-        public CWM_UnlockGroupByGUID(byte[] buffer, Int16 length) : base((uint)RayConst.UNLOCK_GROUP_BY_GUID,
+        public CWM_UnlockGroupByGUID(byte[] buffer, Int16 length) : base(RayConst.UNLOCK_GROUP_BY_GUID,
             buffer, length)
         {
         }

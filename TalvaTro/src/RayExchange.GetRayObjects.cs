@@ -13,7 +13,7 @@ namespace TalvaTro
 		/*  GetListOfRayObjects */
 		public uint GetSortedListOfRayObjects(CRayObjectType rayObjectType, uint sortType, uint maxCount, out ulong[] guidList)
 		{
-			uint errorCode = (uint)RayConst.E_RAY_FAIL;
+			uint errorCode = RayConst.E_RAY_FAIL;
 			guidList = null;
 			byte[] readBuf;
 
@@ -22,7 +22,7 @@ namespace TalvaTro
 			if (maxCount == 0)
 			{
 				uint totalErrorCode = GetTotalNumberOfRayObjects(rayObjectType, out int totalNo);
-				if ((totalErrorCode == (uint)RayConst.S_RAY_OK) && (totalNo > 0))
+				if ((totalErrorCode == RayConst.S_RAY_OK) && (totalNo > 0))
 					wmMaxCount = (uint)totalNo;
 			}
 
@@ -91,7 +91,7 @@ namespace TalvaTro
 				CWM_Confirm msgConfirm = new CWM_Confirm(waitFor, readBuf, (short)readByteCount);
 				if (msgConfirm.IsValid == false)
 					throw new Exception();
-				if (msgConfirm.ErrorCode != (uint)RayConst.S_RAY_OK)
+				if (msgConfirm.ErrorCode != RayConst.S_RAY_OK)
 				{
 					errorCode = msgConfirm.ErrorCode;
 					return errorCode;
@@ -166,11 +166,11 @@ namespace TalvaTro
 				}
 
 				// We have correct data
-				errorCode = (uint)RayConst.S_RAY_OK;
+				errorCode = RayConst.S_RAY_OK;
 			}
 			catch
 			{
-				errorCode = (uint)RayConst.E_RAY_FAIL;
+				errorCode = RayConst.E_RAY_FAIL;
 			}
 
 			return errorCode;
@@ -184,13 +184,13 @@ namespace TalvaTro
 			switch (rayObjectType)
 			{
 				case CRayObjectType.Waypoint:
-					eWPMsg = (uint)RayConst.GET_WAYPOINT_BY_GUID;
+					eWPMsg = RayConst.GET_WAYPOINT_BY_GUID;
 					break;
 				case CRayObjectType.Route:
-					eWPMsg = (uint)RayConst.GET_ROUTE_BY_GUID;
+					eWPMsg = RayConst.GET_ROUTE_BY_GUID;
 					break;
 				case CRayObjectType.Group:
-					eWPMsg = (uint)RayConst.GET_GROUP_BY_GUID;
+					eWPMsg = RayConst.GET_GROUP_BY_GUID;
 					break;
 				case CRayObjectType.Track:
 					break;
@@ -205,13 +205,13 @@ namespace TalvaTro
 			switch (rayObjectType)
 			{
 				case CRayObjectType.Waypoint:
-					eWPMsg = (uint)RayConst.GET_WAYPOINT_BY_GUID_CONFIRM;
+					eWPMsg = RayConst.GET_WAYPOINT_BY_GUID_CONFIRM;
 					break;
 				case CRayObjectType.Route:
-					eWPMsg = (uint)RayConst.GET_ROUTE_BY_GUID_CONFIRM;
+					eWPMsg = RayConst.GET_ROUTE_BY_GUID_CONFIRM;
 					break;
 				case CRayObjectType.Group:
-					eWPMsg = (uint)RayConst.GET_GROUP_BY_GUID_CONFIRM;
+					eWPMsg = RayConst.GET_GROUP_BY_GUID_CONFIRM;
 					break;
 				case CRayObjectType.Track:
 					break;
@@ -224,7 +224,7 @@ namespace TalvaTro
 		// One waypoint or only name of the route, group
 		public uint GetRayObjectByGUID(ulong rayGUID, CRayObjectType rayObjectType, out CRayObject rayObject)
 		{
-			uint errorCode = (uint)RayConst.E_RAY_FAIL;
+			uint errorCode = RayConst.E_RAY_FAIL;
 			byte[] readBuf;
 			rayObject = null;
 
@@ -263,7 +263,7 @@ namespace TalvaTro
 				CWM_Confirm msgConfirm = new CWM_Confirm(waitFor, readBuf, (short)readByteCount);
 				if (msgConfirm.IsValid == false)
 					throw new Exception();
-				if (msgConfirm.ErrorCode != (uint)RayConst.S_RAY_OK)
+				if (msgConfirm.ErrorCode != RayConst.S_RAY_OK)
 				{
 					errorCode = msgConfirm.ErrorCode;
 					return errorCode;
@@ -320,11 +320,11 @@ namespace TalvaTro
 					throw new Exception();
 
 				rayObject = msgSendData.GetRayObject(rayGUID, rayObjectType);
-				errorCode = (uint)RayConst.S_RAY_OK;
+				errorCode = RayConst.S_RAY_OK;
 			}
 			catch
 			{
-				errorCode = (uint)RayConst.E_RAY_FAIL;
+				errorCode = RayConst.E_RAY_FAIL;
 			}
 
 			return errorCode;
@@ -338,13 +338,13 @@ namespace TalvaTro
 			switch (rayObjectType)
 			{
 				case CRayObjectType.Waypoint:
-					eWPMsg = (uint)RayConst.DELETE_WAYPOINT_BY_GUID;
+					eWPMsg = RayConst.DELETE_WAYPOINT_BY_GUID;
 					break;
 				case CRayObjectType.Route:
-					eWPMsg = (uint)RayConst.DELETE_ROUTE_BY_GUID;
+					eWPMsg = RayConst.DELETE_ROUTE_BY_GUID;
 					break;
 				case CRayObjectType.Group:
-					eWPMsg = (uint)RayConst.DELETE_GROUP_BY_GUID;
+					eWPMsg = RayConst.DELETE_GROUP_BY_GUID;
 					break;
 				case CRayObjectType.Track:
 					break;

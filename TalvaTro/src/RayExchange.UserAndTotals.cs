@@ -59,7 +59,7 @@ namespace TalvaTro
                         dataStream.Write(buffer, 0, buffer.Length);
 
                         WaitForResponseResult waitResult = WaitForResponse(
-                            (uint)RayConst.GET_USER_ID_RESPONSE, request.SequenceNumber, out response, out responseLength);
+                            RayConst.GET_USER_ID_RESPONSE, request.SequenceNumber, out response, out responseLength);
 
                         //
                         // Process response
@@ -259,15 +259,15 @@ namespace TalvaTro
             switch (rayObjectType)
             {
                 case CRayObjectType.Waypoint:
-                    messageTypeResult = (uint)RayConst.GET_TOTAL_NUMBER_OF_WAYPOINTS;
+                    messageTypeResult = RayConst.GET_TOTAL_NUMBER_OF_WAYPOINTS;
                     break;
 
                 case CRayObjectType.Route:
-                    messageTypeResult = (uint)RayConst.GET_TOTAL_NUMBER_OF_ROUTES;
+                    messageTypeResult = RayConst.GET_TOTAL_NUMBER_OF_ROUTES;
                     break;
 
                 case CRayObjectType.Group:
-                    messageTypeResult = (uint)RayConst.GET_TOTAL_NUMBER_OF_GROUPS;
+                    messageTypeResult = RayConst.GET_TOTAL_NUMBER_OF_GROUPS;
                     break;
             }
 
@@ -281,15 +281,15 @@ namespace TalvaTro
             switch (rayObjectType)
             {
                 case CRayObjectType.Waypoint:
-                    messageTypeResult = (uint)RayConst.GET_TOTAL_NUMBER_OF_WAYPOINTS_CONFIRM;
+                    messageTypeResult = RayConst.GET_TOTAL_NUMBER_OF_WAYPOINTS_CONFIRM;
                     break;
 
                 case CRayObjectType.Route:
-                    messageTypeResult = (uint)RayConst.GET_TOTAL_NUMBER_OF_ROUTES_CONFIRM;
+                    messageTypeResult = RayConst.GET_TOTAL_NUMBER_OF_ROUTES_CONFIRM;
                     break;
 
                 case CRayObjectType.Group:
-                    messageTypeResult = (uint)RayConst.GET_TOTAL_NUMBER_OF_GROUPS_CONFIRM;
+                    messageTypeResult = RayConst.GET_TOTAL_NUMBER_OF_GROUPS_CONFIRM;
                     break;
             }
 
@@ -366,15 +366,15 @@ namespace TalvaTro
             switch (rayObjectType)
             {
                 case CRayObjectType.Waypoint:
-                    messageTypeResult = (uint)RayConst.GET_SORTED_WAYPOINT_LIST;
+                    messageTypeResult = RayConst.GET_SORTED_WAYPOINT_LIST;
                     break;
 
                 case CRayObjectType.Route:
-                    messageTypeResult = (uint)RayConst.GET_SORTED_ROUTE_LIST;
+                    messageTypeResult = RayConst.GET_SORTED_ROUTE_LIST;
                     break;
 
                 case CRayObjectType.Group:
-                    messageTypeResult = (uint)RayConst.GET_SORTED_GROUP_LIST;
+                    messageTypeResult = RayConst.GET_SORTED_GROUP_LIST;
                     break;
             }
 
@@ -387,15 +387,15 @@ namespace TalvaTro
             switch (rayObjectType)
             {
                 case CRayObjectType.Waypoint:
-                    messageTypeResult = (uint)RayConst.GET_SORTED_WAYPOINT_LIST_CONFIRM;
+                    messageTypeResult = RayConst.GET_SORTED_WAYPOINT_LIST_CONFIRM;
                     break;
 
                 case CRayObjectType.Route:
-                    messageTypeResult = (uint)RayConst.GET_SORTED_ROUTE_LIST_CONFIRM;
+                    messageTypeResult = RayConst.GET_SORTED_ROUTE_LIST_CONFIRM;
                     break;
 
                 case CRayObjectType.Group:
-                    messageTypeResult = (uint)RayConst.GET_SORTED_GROUP_LIST_CONFIRM;
+                    messageTypeResult = RayConst.GET_SORTED_GROUP_LIST_CONFIRM;
                     break;
             }
 

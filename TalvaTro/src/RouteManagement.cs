@@ -12,11 +12,11 @@ namespace TalvaTro
     public class CWM_GetRouteByGUID : CWM_GUIDAndSequenceNumber
     {
         public CWM_GetRouteByGUID() : base(
-               (uint)RayConst.GET_ROUTE_BY_GUID)
+               RayConst.GET_ROUTE_BY_GUID)
         {
         }
         public CWM_GetRouteByGUID(byte[] buffer, Int16 length)
-            : base((uint)RayConst.GET_ROUTE_BY_GUID, buffer, length)
+            : base(RayConst.GET_ROUTE_BY_GUID, buffer, length)
         {}
     }
     /// <summary>
@@ -26,11 +26,11 @@ namespace TalvaTro
     public class CWM_CheckOutRouteByGUID : CWM_GUIDSequenceNumberAndUserID
     {
         public CWM_CheckOutRouteByGUID() : base(
-              (uint)RayConst.CHECK_OUT_ROUTE_BY_GUID)
+              RayConst.CHECK_OUT_ROUTE_BY_GUID)
         {
         }
 
-        public CWM_CheckOutRouteByGUID(byte[] buffer, Int16 length) : base((uint)RayConst.CHECK_OUT_ROUTE_BY_GUID, buffer, length)
+        public CWM_CheckOutRouteByGUID(byte[] buffer, Int16 length) : base(RayConst.CHECK_OUT_ROUTE_BY_GUID, buffer, length)
         {
         }
 
@@ -44,10 +44,10 @@ namespace TalvaTro
     public class CWM_UnlockRouteByGUID : CWM_GUID
     {
         public CWM_UnlockRouteByGUID() : base(
-              (uint)RayConst.UNLOCK_ROUTE_BY_GUID)
+              RayConst.UNLOCK_ROUTE_BY_GUID)
         {
         }
-        public CWM_UnlockRouteByGUID(byte[] buffer, Int16 length) : base((uint)RayConst.UNLOCK_ROUTE_BY_GUID,
+        public CWM_UnlockRouteByGUID(byte[] buffer, Int16 length) : base(RayConst.UNLOCK_ROUTE_BY_GUID,
             buffer, length)
         {
         }
@@ -59,10 +59,10 @@ namespace TalvaTro
     public class CWM_CheckInRouteByGUID : CWM_GUIDSequenceNumberAndUserID
     {
         public CWM_CheckInRouteByGUID() : base(
-              (uint)RayConst.CHECK_IN_ROUTE_BY_GUID)
+              RayConst.CHECK_IN_ROUTE_BY_GUID)
         {
         }
-        public CWM_CheckInRouteByGUID(byte[] buffer, Int16 length) : base((uint)RayConst.CHECK_IN_ROUTE_BY_GUID,
+        public CWM_CheckInRouteByGUID(byte[] buffer, Int16 length) : base(RayConst.CHECK_IN_ROUTE_BY_GUID,
             buffer, length)
         {
         }
@@ -74,10 +74,10 @@ namespace TalvaTro
     public class CWM_AddRoute : CWM_GUIDAndSequenceNumber
     {
         public CWM_AddRoute() : base(
-              (uint)RayConst.ADD_ROUTE)
+              RayConst.ADD_ROUTE)
         {
         }
-        public CWM_AddRoute(byte[] buffer, Int16 length) : base((uint)RayConst.ADD_ROUTE,
+        public CWM_AddRoute(byte[] buffer, Int16 length) : base(RayConst.ADD_ROUTE,
             buffer, length)
         {
         }
@@ -90,11 +90,11 @@ namespace TalvaTro
     public class CWM_DeleteRouteByGUID : CWM_GUIDAndSequenceNumber
     {
         public CWM_DeleteRouteByGUID() : base(
-              (uint)RayConst.DELETE_ROUTE_BY_GUID)
+              RayConst.DELETE_ROUTE_BY_GUID)
         {
         }
 
-        public CWM_DeleteRouteByGUID(byte[] buffer, Int16 length) : base((uint)RayConst.DELETE_ROUTE_BY_GUID,
+        public CWM_DeleteRouteByGUID(byte[] buffer, Int16 length) : base(RayConst.DELETE_ROUTE_BY_GUID,
             buffer, length)
         {
         }
@@ -106,10 +106,10 @@ namespace TalvaTro
     public class CWM_GetSortedRouteListConfirm : CWM_Confirm
     {
         public CWM_GetSortedRouteListConfirm() : base(
-              (uint)RayConst.GET_SORTED_ROUTE_LIST_CONFIRM)
+              RayConst.GET_SORTED_ROUTE_LIST_CONFIRM)
         {
         }
-        public CWM_GetSortedRouteListConfirm(byte[] buffer, Int16 length) : base((uint)RayConst.GET_SORTED_ROUTE_LIST_CONFIRM,
+        public CWM_GetSortedRouteListConfirm(byte[] buffer, Int16 length) : base(RayConst.GET_SORTED_ROUTE_LIST_CONFIRM,
             buffer, length)
         {
 
@@ -122,11 +122,11 @@ namespace TalvaTro
     public class CWM_GetRouteByGUIDConfirm : CWM_Confirm
     {
         public CWM_GetRouteByGUIDConfirm() : base(
-              (uint)RayConst.GET_ROUTE_BY_GUID_CONFIRM)
+              RayConst.GET_ROUTE_BY_GUID_CONFIRM)
         {
         }
 
-        public CWM_GetRouteByGUIDConfirm(byte[] buffer, Int16 length) : base((uint)RayConst.GET_ROUTE_BY_GUID_CONFIRM,
+        public CWM_GetRouteByGUIDConfirm(byte[] buffer, Int16 length) : base(RayConst.GET_ROUTE_BY_GUID_CONFIRM,
             buffer, length)
         {
 
@@ -139,10 +139,10 @@ namespace TalvaTro
     public class CWM_CheckOutRouteConfirm : CWM_Confirm
     {
         public CWM_CheckOutRouteConfirm() : base(
-              (uint)RayConst.CHECK_OUT_ROUTE_CONFIRM)
+              RayConst.CHECK_OUT_ROUTE_CONFIRM)
         {
         }
-        public CWM_CheckOutRouteConfirm(byte[] buffer, Int16 length) : base((uint)RayConst.CHECK_OUT_ROUTE_CONFIRM,
+        public CWM_CheckOutRouteConfirm(byte[] buffer, Int16 length) : base(RayConst.CHECK_OUT_ROUTE_CONFIRM,
             buffer, length)
         {
 
@@ -155,11 +155,11 @@ namespace TalvaTro
     public class CWM_CheckInRouteConfirm : CWM_Confirm
     {
         public CWM_CheckInRouteConfirm() : base(
-              (uint)RayConst.CHECK_IN_ROUTE_CONFIRM)
+              RayConst.CHECK_IN_ROUTE_CONFIRM)
         {
         }
 
-        public CWM_CheckInRouteConfirm(byte[] buffer, Int16 length) : base((uint)RayConst.CHECK_IN_ROUTE_CONFIRM,
+        public CWM_CheckInRouteConfirm(byte[] buffer, Int16 length) : base(RayConst.CHECK_IN_ROUTE_CONFIRM,
             buffer, length)
         {
 
@@ -172,10 +172,10 @@ namespace TalvaTro
     public class CWM_AddRouteConfirm : CWM_Confirm
     {
         public CWM_AddRouteConfirm() : base(
-              (uint)RayConst.ADD_ROUTE_CONFIRM)
+              RayConst.ADD_ROUTE_CONFIRM)
         {
         }
-        public CWM_AddRouteConfirm(byte[] buffer, Int16 length) : base((uint)RayConst.ADD_ROUTE_CONFIRM,
+        public CWM_AddRouteConfirm(byte[] buffer, Int16 length) : base(RayConst.ADD_ROUTE_CONFIRM,
             buffer, length)
         {
 
@@ -189,10 +189,10 @@ namespace TalvaTro
     {
      
         public CWM_DeleteRouteConfirm() : base(
-              (uint)RayConst.DELETE_ROUTE_CONFIRM)
+              RayConst.DELETE_ROUTE_CONFIRM)
         {
         }
-        public CWM_DeleteRouteConfirm(byte[] buffer, Int16 length) : base((uint)RayConst.DELETE_ROUTE_CONFIRM,
+        public CWM_DeleteRouteConfirm(byte[] buffer, Int16 length) : base(RayConst.DELETE_ROUTE_CONFIRM,
             buffer, length)
         {
 
@@ -204,10 +204,10 @@ namespace TalvaTro
     public class CWM_RouteChanged : CWM_ItemChanged
     {
         public CWM_RouteChanged() : base(
-              (uint)RayConst.ROUTE_CHANGED)
+              RayConst.ROUTE_CHANGED)
         {
         }
-        public CWM_RouteChanged(byte[] buffer, Int16 length) : base((uint)RayConst.ROUTE_CHANGED,
+        public CWM_RouteChanged(byte[] buffer, Int16 length) : base(RayConst.ROUTE_CHANGED,
             buffer, length)
         {
         }
@@ -219,11 +219,11 @@ namespace TalvaTro
     public class CWM_TouchRoute : CWM_GUID
     {
         public CWM_TouchRoute() : base(
-              (uint)RayConst.TOUCH_ROUTE)
+              RayConst.TOUCH_ROUTE)
         {
         }
 
-        public CWM_TouchRoute(byte[] buffer, Int16 length) : base((uint)RayConst.TOUCH_ROUTE,
+        public CWM_TouchRoute(byte[] buffer, Int16 length) : base(RayConst.TOUCH_ROUTE,
             buffer, length)
         {
 
@@ -235,11 +235,11 @@ namespace TalvaTro
     /// </summary>
     public class CWM_FindRouteByName : CWM_Name
     {
-        public CWM_FindRouteByName() : base((uint)RayConst.FIND_ROUTE_BY_NAME, RayConst.ROUTE_NAME_MAX_NUM_CHARS)
+        public CWM_FindRouteByName() : base(RayConst.FIND_ROUTE_BY_NAME, RayConst.ROUTE_NAME_MAX_NUM_CHARS)
         {
         }
         public CWM_FindRouteByName(byte[] buffer, Int16 length) :
-            base((uint)RayConst.FIND_ROUTE_BY_NAME, buffer, length)
+            base(RayConst.FIND_ROUTE_BY_NAME, buffer, length)
         {
         }
     }
@@ -250,10 +250,10 @@ namespace TalvaTro
     public class CWM_FindRouteByNameConfirm : CWM_FindByNameConfirm
     {
         public CWM_FindRouteByNameConfirm() : base(
-              (uint)RayConst.FIND_ROUTE_BY_NAME_CONFIRM)
+              RayConst.FIND_ROUTE_BY_NAME_CONFIRM)
         {
         }
-        public CWM_FindRouteByNameConfirm(byte[] buffer, Int16 length) : base((uint)RayConst.FIND_ROUTE_BY_NAME_CONFIRM,
+        public CWM_FindRouteByNameConfirm(byte[] buffer, Int16 length) : base(RayConst.FIND_ROUTE_BY_NAME_CONFIRM,
             buffer, length)
         {
         }
@@ -266,10 +266,10 @@ namespace TalvaTro
     public class CWM_GetNextDefaultRouteName : CWM_SequenceNumber
     {
         public CWM_GetNextDefaultRouteName() : base(
-              (uint)RayConst.GET_NEXT_DEFAULT_ROUTE_NAME)
+              RayConst.GET_NEXT_DEFAULT_ROUTE_NAME)
         {
         }
-        public CWM_GetNextDefaultRouteName(byte[] buffer, Int16 length) : base((uint)RayConst.GET_NEXT_DEFAULT_ROUTE_NAME,
+        public CWM_GetNextDefaultRouteName(byte[] buffer, Int16 length) : base(RayConst.GET_NEXT_DEFAULT_ROUTE_NAME,
             buffer, length)
         {
         }
@@ -281,11 +281,11 @@ namespace TalvaTro
     public class CWM_GetNextDefaultRouteNameResponse : CWM_Name
     {
         public CWM_GetNextDefaultRouteNameResponse()
-            : base((uint)RayConst.GET_NEXT_DEFAULT_ROUTE_NAME_RESPONSE, RayConst.ROUTE_NAME_MAX_NUM_CHARS)
+            : base(RayConst.GET_NEXT_DEFAULT_ROUTE_NAME_RESPONSE, RayConst.ROUTE_NAME_MAX_NUM_CHARS)
         {
         }
         public CWM_GetNextDefaultRouteNameResponse(byte[] buffer, Int16 length) :
-            base((uint)RayConst.GET_NEXT_DEFAULT_ROUTE_NAME_RESPONSE, buffer, length)
+            base(RayConst.GET_NEXT_DEFAULT_ROUTE_NAME_RESPONSE, buffer, length)
         {
         }
     }
@@ -297,10 +297,10 @@ namespace TalvaTro
     {
         public CWM_GetTotalNumberOfRoutes()
             : base(
-              (uint)RayConst.GET_TOTAL_NUMBER_OF_ROUTES)
+              RayConst.GET_TOTAL_NUMBER_OF_ROUTES)
         {
         }
-        public CWM_GetTotalNumberOfRoutes(byte[] buffer, Int16 length) : base((uint)RayConst.GET_TOTAL_NUMBER_OF_ROUTES,
+        public CWM_GetTotalNumberOfRoutes(byte[] buffer, Int16 length) : base(RayConst.GET_TOTAL_NUMBER_OF_ROUTES,
             buffer, length)
         {
         }
@@ -314,10 +314,10 @@ namespace TalvaTro
 
         public CWM_GetTotalNumberOfRoutesConfirm()
             : base(
-              (uint)RayConst.GET_TOTAL_NUMBER_OF_ROUTES_CONFIRM)
+              RayConst.GET_TOTAL_NUMBER_OF_ROUTES_CONFIRM)
         {
         }
-        public CWM_GetTotalNumberOfRoutesConfirm(byte[] buffer, Int16 length) : base((uint)RayConst.GET_TOTAL_NUMBER_OF_ROUTES_CONFIRM,
+        public CWM_GetTotalNumberOfRoutesConfirm(byte[] buffer, Int16 length) : base(RayConst.GET_TOTAL_NUMBER_OF_ROUTES_CONFIRM,
             buffer, length)
         {
         }
@@ -328,10 +328,10 @@ namespace TalvaTro
     public class CWM_RouteEvent : CWM_Event
     {
         public CWM_RouteEvent() : base(
-              (uint)RayConst.ROUTE_EVENT)
+              RayConst.ROUTE_EVENT)
         {
         }
-        public CWM_RouteEvent(byte[] buffer, Int16 length) : base((uint)RayConst.ROUTE_EVENT,
+        public CWM_RouteEvent(byte[] buffer, Int16 length) : base(RayConst.ROUTE_EVENT,
             buffer, length)
         {
 

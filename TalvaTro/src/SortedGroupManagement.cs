@@ -12,11 +12,11 @@ namespace TalvaTro
     public class CWM_GetSortedGroupList : CWM_SequenceNumber
     {
         public CWM_GetSortedGroupList() : base(
-              (uint)RayConst.GET_SORTED_GROUP_LIST)
+              RayConst.GET_SORTED_GROUP_LIST)
         {
         }
 
-        public CWM_GetSortedGroupList(byte[] buffer, Int16 length) : base((uint)RayConst.GET_SORTED_GROUP_LIST,
+        public CWM_GetSortedGroupList(byte[] buffer, Int16 length) : base(RayConst.GET_SORTED_GROUP_LIST,
             buffer, length)
         {
         }

@@ -12,10 +12,10 @@ namespace TalvaTro
     public class CWM_GetSortedRouteList : CWM_SequenceNumber
     {
         public CWM_GetSortedRouteList() : base(
-              (uint)RayConst.GET_SORTED_ROUTE_LIST)
+              RayConst.GET_SORTED_ROUTE_LIST)
         {
         }
-        public CWM_GetSortedRouteList(byte[] buffer, Int16 length) : base((uint)RayConst.GET_SORTED_ROUTE_LIST,
+        public CWM_GetSortedRouteList(byte[] buffer, Int16 length) : base(RayConst.GET_SORTED_ROUTE_LIST,
             buffer, length)
         {
         }
