@@ -110,8 +110,7 @@ namespace TalvaTro
                 }
             }
 
-            Byte[] rbuf = ms.ToArray();
-            return rbuf;
+            return ms.ToArray();
         }
 
         // Getter for m_grp
@@ -129,8 +128,7 @@ namespace TalvaTro
         // The size of a group is the size of the buffer
         public override UInt32 Size()
         {
-            UInt32 len = (UInt32)(Buffer().Length);
-            return len;
+            return (UInt32)(Buffer().Length);
         }
     }
 

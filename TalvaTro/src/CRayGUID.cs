@@ -22,9 +22,7 @@ namespace TalvaTro
 
         public override string ToString()
         {
-            string locString = BitConverter.ToString(BitConverter.GetBytes(m_guid), 1, 7);
-
-            return locString;
+            return BitConverter.ToString(BitConverter.GetBytes(m_guid), 1, 7);
         }
     }
 }

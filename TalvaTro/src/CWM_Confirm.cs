@@ -69,9 +69,7 @@ namespace TalvaTro
 
             stream.Write(BitConverter.GetBytes(m_errorCode), 0, 4);
 
-            byte[] temp = stream.ToArray();
-
-            return temp;
+            return stream.ToArray();
         }
 
         /// <summary>

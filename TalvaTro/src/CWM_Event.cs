@@ -43,8 +43,7 @@ namespace TalvaTro
 
         public int Size()
         {
-            int size = base.Size() + Marshal.SizeOf(m_event);
-            return size;
+            return base.Size() + Marshal.SizeOf(m_event);
         }
     }
 }

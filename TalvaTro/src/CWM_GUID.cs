@@ -68,9 +68,7 @@ namespace TalvaTro
 
             stream.Write(BitConverter.GetBytes(m_guid), 0, 8);
 
-            byte[] temp = stream.ToArray();
-
-            return temp;
+            return stream.ToArray();
         }
 
         /// <summary>

@@ -60,8 +60,7 @@ namespace TalvaTro
 
         public int Size()
         {
-            int size = base.Size() + Marshal.SizeOf(m_userid) + Marshal.SizeOf(m_guid);
-            return size;
+            return base.Size() + Marshal.SizeOf(m_userid) + Marshal.SizeOf(m_guid);
         }
     }
 }

@@ -62,9 +62,7 @@ namespace TalvaTro
 
             stream.Write(BitConverter.GetBytes(m_numberOfItems), 0, 4);
 
-            byte[] temp = stream.ToArray();
-
-            return temp;
+            return stream.ToArray();
         }
 
         /// <summary>

@@ -52,8 +52,7 @@ namespace TalvaTro
 
         public int Size()
         {
-            int size = base.Size() + m_name.Length;
-            return size;
+            return base.Size() + m_name.Length;
         }
     }
 }

@@ -79,9 +79,7 @@ namespace TalvaTro
 
                 stream.Write(BitConverter.GetBytes(m_id), 0, 4);
 
-                byte[] temp = stream.ToArray();
-
-                return temp;
+                return stream.ToArray();
             }
         }
 

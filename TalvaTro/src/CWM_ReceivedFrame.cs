@@ -16,19 +16,16 @@ namespace TalvaTro
 		{
 			get
 			{
-				uint result = m_id;
-				return result;
+				return m_id;
 			}
 		}
 		public byte[] GetData()
 		{
-			byte[] result = m_data;
-			return result;
+			return m_data;
 		}
 		public ushort GetDataLength()
 		{
-			ushort result = m_dataLength;
-			return result;
+			return m_dataLength;
 		}
 
 		internal static double Tangent(double angle)

@@ -31,8 +31,7 @@ namespace TalvaTro
 		{
 			get
 			{
-				uint result = m_dataLength;
-				return result;
+				return m_dataLength;
 			}
 			set
 			{
@@ -46,19 +45,16 @@ namespace TalvaTro
 			CWM_GetSortedGroupListConfirm.WriteToStream(memoryStream, array, 0, array.Length);
 			CWM_GetSortedGroupListConfirm.WriteToStream(memoryStream, CWM_GetSortedGroupListConfirm.GetUInt32Bytes(m_currentDataLength), 0, 4);
 			memoryStream.Write(m_data, 0, (int)m_currentDataLength);
-			byte[] result = memoryStream.ToArray();
-			return result;
+			return memoryStream.ToArray();
 		}
 
 		public byte[] GetData()
 		{
-			byte[] result = m_data;
-			return result;
+			return m_data;
 		}
 		public uint GetDataLength()
 		{
-			uint result = m_currentDataLength;
-			return result;
+			return m_currentDataLength;
 		}
 		public bool AddData(byte[] data, uint dataLength)
 		{
@@ -85,8 +81,7 @@ namespace TalvaTro
 		}
 		public bool IsThereSpaceForMoreData(uint dataLength)
 		{
-			bool result = m_currentDataLength + dataLength <= m_maxDataLength;
-			return result;
+			return m_currentDataLength + dataLength <= m_maxDataLength;
 		}
 		public void Clear()
 		{
@@ -94,8 +89,7 @@ namespace TalvaTro
 		}
 		public int Size()
 		{
-			int result = base.Size() + Marshal.SizeOf(m_currentDataLength);
-			return result;
+			return base.Size() + Marshal.SizeOf(m_currentDataLength);
 		}
 	}
 }

@@ -26,14 +26,12 @@ namespace TalvaTro
             byte[] buffer = base.Buffer();
             memoryStream.Write(buffer, 0, buffer.Length);
 
-            byte[] retVal = memoryStream.ToArray();
-            return retVal;
+            return memoryStream.ToArray();
         }
 
         public ulong Size()
         {
-            ulong size = (ulong)base.Size() + (uint)(m_guidlist.Length * Marshal.SizeOf(typeof(ulong)));
-            return size;
+            return (ulong)base.Size() + (uint)(m_guidlist.Length * Marshal.SizeOf(typeof(ulong)));
         }
     }
 }

@@ -270,8 +270,7 @@ namespace TalvaTro
 
         public ulong Size()
         {
-            ulong size = (ulong)base.Size() + m_robj.Size();
-            return size;
+            return (ulong)base.Size() + m_robj.Size();
         }
     }
 }

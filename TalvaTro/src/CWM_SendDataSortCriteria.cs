@@ -25,8 +25,7 @@ namespace TalvaTro
 
         private bool AddData(byte[] data, uint dataLength)
         {
-            bool retVal = false;
-            return retVal;
+            return false;
         }
 
         [StructLayout(LayoutKind.Sequential, Pack = 1)]
@@ -44,8 +43,7 @@ namespace TalvaTro
 
             static internal SortCriteria InitSortCriteria()
             {
-                SortCriteria sortCriteria = new SortCriteria(0, 0, 0, 0, 0, 0, 0, 0, 0);
-                return sortCriteria;
+                return new SortCriteria(0, 0, 0, 0, 0, 0, 0, 0, 0);
             }
 
             internal SortCriteria(uint sortType, uint range, ulong guid, uint before, uint after, uint includeReceived, uint position_lat, uint position_lon, uint filter)
@@ -73,14 +71,12 @@ namespace TalvaTro
                 memoryStream.Write(BitConverter.GetBytes(m_position_lat), 0, 4);
                 memoryStream.Write(BitConverter.GetBytes(m_position_lon), 0, 4);
                 memoryStream.Write(BitConverter.GetBytes(m_filter), 0, 4);
-                byte[] retVal = memoryStream.ToArray();
-                return retVal;
+                return memoryStream.ToArray();
             }
 
             internal static uint Size()
             {
-                uint size = (uint)Marshal.SizeOf(typeof(SortCriteria));
-                return size;
+                return (uint)Marshal.SizeOf(typeof(SortCriteria));
             }
         }
     }

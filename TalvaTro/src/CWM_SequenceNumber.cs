@@ -70,9 +70,7 @@ namespace TalvaTro
 
             stream.Write(BitConverter.GetBytes(m_sequenceNumber), 0, 4);
 
-            byte[] temp = stream.ToArray();
-
-            return temp;
+            return stream.ToArray();
         }
 
         /// <summary>

@@ -42,8 +42,7 @@ namespace TalvaTro
 
         public int Size()
         {
-            int size = base.Size() + Marshal.SizeOf(m_flob);
-            return size;
+            return base.Size() + Marshal.SizeOf(m_flob);
         }
     }
 }

@@ -120,8 +120,7 @@ namespace TalvaTro
 
         public UInt32 CheckInRayObjectByGUID(CRayObject rayObject)
         {
-            UInt32 retVal = CheckInRayObjectByGUID(this.UserID, rayObject);
-            return retVal;
+            return CheckInRayObjectByGUID(this.UserID, rayObject);
         }
 
         public UInt32 AddWaypointToRoute(UInt64 rayWaypointGuid, UInt64 rayRouteGuid,
@@ -272,8 +271,7 @@ namespace TalvaTro
                                                 encoding.GetBytes(name),
                                      null,
                                      null);
-            UInt32 retVal = AddRayObject(rayGroup);
-            return retVal;
+            return AddRayObject(rayGroup);
         }
 
         public UInt32 EmptyGroup(String guid, String name)
@@ -298,7 +296,7 @@ namespace TalvaTro
                                               rayGroup.GrpName,
                                               null,
                                               null);
-                retVal = CheckInRayObjectByGUID((CRayObject)emptyRayGroup);
+                retVal = CheckInRayObjectByGUID(emptyRayGroup);
             }
             return retVal;
         }
@@ -325,7 +323,7 @@ namespace TalvaTro
                                                         cwm_encoding.GetBytes(name),
                                               null,
                                               null);
-                rayObject = (CRayObject)rayGroup;
+                rayObject = rayGroup;
                 retVal = CheckInRayObjectByGUID(rayObject);
             }
             else

@@ -215,8 +215,7 @@ namespace TalvaTro
         /// <returns>A RayMessage.Err value.</returns>
         public uint DeleteWaypointByGUID(string guid)
         {
-            uint errCode = DeleteRayObjectByGUID(CRayObjectType.Waypoint, System.UInt64.Parse(guid, System.Globalization.NumberStyles.HexNumber));
-            return errCode;
+            return DeleteRayObjectByGUID(CRayObjectType.Waypoint, System.UInt64.Parse(guid, System.Globalization.NumberStyles.HexNumber));
         }
 
         /// <summary>
@@ -226,8 +225,7 @@ namespace TalvaTro
         /// <returns>A RayMessage.Err value.</returns>
         public uint DeleteRouteByGUID(string guid)
         {
-            uint errCode = DeleteRayObjectByGUID(CRayObjectType.Route, System.UInt64.Parse(guid, System.Globalization.NumberStyles.HexNumber));
-            return errCode;
+            return DeleteRayObjectByGUID(CRayObjectType.Route, System.UInt64.Parse(guid, System.Globalization.NumberStyles.HexNumber));
         }
 
         private uint GetRayObjectFLOBType(CRayObjectType rayObjectType)

@@ -39,13 +39,12 @@ namespace TalvaTro
 			ms.Write( BitConverter.GetBytes( m_commentLen ), 0, 1 );
 			ms.Write( BitConverter.GetBytes( m_numberOfWaypoints ), 0, 2 );
 
-			byte[] retBuffer = ms.ToArray();
-			return retBuffer;
+			return ms.ToArray();
 		}
 
 		public byte NameLen
 		{
-			get { byte nameLen = m_nameLen; return nameLen; }
+			get { return m_nameLen; }
 			set
 			{
 				m_nameLen = value;
@@ -54,7 +53,7 @@ namespace TalvaTro
 
 		public byte CommentLen
 		{
-			get { byte commentLen = m_commentLen; return commentLen; }
+			get { return m_commentLen; }
 			set
 			{
 				m_commentLen = value;
@@ -63,7 +62,7 @@ namespace TalvaTro
 
 		public ushort NumberOfWaypoints
 		{
-			get { ushort numberOfWaypoints = m_numberOfWaypoints; return numberOfWaypoints; }
+			get { return m_numberOfWaypoints; }
 			set
 			{
 				m_numberOfWaypoints = value;
@@ -72,9 +71,7 @@ namespace TalvaTro
 
 		public UInt32 Size()
 		{
-			uint size = (uint) Buffer().Length;
-
-			return size;
+			return (uint) Buffer().Length;
 		}
 	}
 
@@ -141,7 +138,7 @@ namespace TalvaTro
 			{
 				for( int i = 0 ; i < m_grp.NumberOfWaypoints ; i++ )
 				{
-					ms.Write( BitConverter.GetBytes( ( UInt64 ) m_grpWaypointList[i] ), 0, 8 );
+					ms.Write( BitConverter.GetBytes( m_grpWaypointList[i] ), 0, 8 );
 				}
 			}
 
@@ -151,29 +148,27 @@ namespace TalvaTro
 
 		public CGroupStruct Grp
 		{
-			get { CGroupStruct grp = m_grp; return grp; }
+			get { return m_grp; }
 		}
 
 		public byte[] GrpName
 		{
-			get { byte[] grpName = m_grpName; return grpName; }
+			get { return m_grpName; }
 		}
 
 		public byte[] GrpComment
 		{
-			get { byte[] grpComment = m_grpComment; return grpComment; }
+			get { return m_grpComment; }
 		}
 
 		public UInt64[] GrpWaypointList
 		{
-			get { UInt64[] grpWaypointList = m_grpWaypointList; return grpWaypointList; }
+			get { return m_grpWaypointList; }
 		}
 
 		public override uint Size()
 		{
-			uint size = (uint) m_grp.Size() + m_grp.NameLen + m_grp.CommentLen + (uint) ( m_grp.NumberOfWaypoints * Marshal.SizeOf( typeof( ulong ) ) );
-
-			return size;
+			return m_grp.Size() + m_grp.NameLen + m_grp.CommentLen + (uint) ( m_grp.NumberOfWaypoints * Marshal.SizeOf( typeof( ulong ) ) );
 		}
 	}
 
@@ -194,7 +189,7 @@ namespace TalvaTro
 
 		public CEventType EventType
 		{
-			get { CEventType eventType = m_eventType; return eventType; }
+			get { return m_eventType; }
 			set
 			{
 				m_eventType = value;
@@ -203,7 +198,7 @@ namespace TalvaTro
 
 		public CEventCode EventCode
 		{
-			get { CEventCode eventCode = m_eventCode; return eventCode; }
+			get { return m_eventCode; }
 			set
 			{
 				m_eventCode = value;
@@ -212,7 +207,7 @@ namespace TalvaTro
 
 		public UInt64 Guid
 		{
-			get { UInt64 rayGuid = m_guid; return rayGuid; }
+			get { return m_guid; }
 			set
 			{
 				m_guid = value;
@@ -221,7 +216,7 @@ namespace TalvaTro
 
 		public string Message
 		{
-			get { string message = m_message; return message; }
+			get { return m_message; }
 			set
 			{
 				m_message = value;
@@ -257,31 +252,28 @@ namespace TalvaTro
 			ms.Write( BitConverter.GetBytes( m_guid ), 0, 8 );
 			ms.Write( BitConverter.GetBytes( m_flobType ), 0, 4 );
 
-			byte[] retBuffer = ms.ToArray();
-			return retBuffer;
+			return ms.ToArray();
 		}
 
 
 		public ushort FlobLen
 		{
-			get { ushort flobLen = m_flobLen; return flobLen; }
+			get { return m_flobLen; }
 		}
 
 		public UInt64 RayGuid
 		{
-			get { UInt64 guid = m_guid; return guid; }
+			get { return m_guid; }
 		}
 
 		public uint FlobType
 		{
-			get { uint flobType = m_flobType; return flobType; }
+			get { return m_flobType; }
 		}
 
 		public UInt32 Size()
 		{
-			uint size = (uint) Buffer().Length;
-
-			return size;
+			return (uint) Buffer().Length;
 		}
 	}
 
@@ -362,24 +354,22 @@ namespace TalvaTro
 
 		public CWaypointStruct Wpt
 		{
-			get { CWaypointStruct wpt = m_wpt; return wpt; }
+			get { return m_wpt; }
 		}
 
 		public byte[] WptName
 		{
-			get { byte[] wptName = m_wptName; return wptName; }
+			get { return m_wptName; }
 		}
 
 		public byte[] WptComment
 		{
-			get { byte[] wptComment = m_wptComment; return wptComment; }
+			get { return m_wptComment; }
 		}
 
 		public override uint Size()
 		{
-			uint size = (uint) m_wpt.Size() + m_wpt.NameLen + m_wpt.CommentLen;
-
-			return size;
+			return m_wpt.Size() + m_wpt.NameLen + m_wpt.CommentLen;
 		}
 	}
 
@@ -520,7 +510,7 @@ namespace TalvaTro
 			{
 				for( int i = 0 ; i < m_wpts.Length ; i++ )
 				{
-					ms.Write( BitConverter.GetBytes( (ulong) m_wpts[i].RayGuid ), 0, 8 );
+					ms.Write( BitConverter.GetBytes( m_wpts[i].RayGuid ), 0, 8 );
 
 					buffer = m_wpts[i].Buffer();
 					ms.Write( buffer, 0, buffer.Length );
@@ -533,24 +523,22 @@ namespace TalvaTro
 
 		public CRoute Rte
 		{
-			get { CRoute rte = m_rte; return rte; }
+			get { return m_rte; }
 		}
 
 		public uint NumberOfWaypoints
 		{
-			get { uint numberOfWaypoints = m_numberOfWaypoints; return numberOfWaypoints; }
+			get { return m_numberOfWaypoints; }
 		}
 
 		public CFileWaypoint[] RteWaypointList
 		{
-			get { CFileWaypoint[] rteWaypointList = m_wpts; return rteWaypointList; }
+			get { return m_wpts; }
 		}
 
 		public override uint Size()
 		{
-			uint size = (uint) Buffer().Length;
-
-			return size;
+			return (uint) Buffer().Length;
 		}
 
 	}

@@ -127,9 +127,7 @@ namespace TalvaTro
             memStr.Write(BitConverter.GetBytes(m_numberOfRoutes), 0, 2);    // -2C-01 - max is 16
             memStr.Write(BitConverter.GetBytes(m_numberOfGroups), 0, 2);    // -2E-01 - max is 69
 
-            byte[] buffer = memStr.ToArray();
-
-            return buffer;
+            return memStr.ToArray();
         }
 
         public Int32 Lat

@@ -57,8 +57,7 @@ namespace TalvaTro
         /// </summary>
         public static int GetLeftBits(int src, int offset, int count)
         {
-            int rt = (src >> offset) & ~(-1 << count);
-            return rt;
+            return (src >> offset) & ~(-1 << count);
         }
 
         /// <summary>
@@ -69,8 +68,7 @@ namespace TalvaTro
         /// </summary>
         public static int GetRightBits(int src, int offset, int count)
         {
-            int rt = GetLeftBits(src, 32 - offset - count, count);
-            return rt;
+            return GetLeftBits(src, 32 - offset - count, count);
         }
 
         /// <summary>
@@ -105,8 +103,7 @@ namespace TalvaTro
         {
             //This is ISO8859-1
             Encoding iso = Encoding.GetEncoding(28591);
-            String constructedString = iso.GetString(characters);
-            return constructedString;
+            return iso.GetString(characters);
         }
 
         /// <summary>
@@ -115,8 +112,7 @@ namespace TalvaTro
         public static byte[] StringToIso88591ByteArray(string pXmlString)
         {
             Encoding iso = Encoding.GetEncoding(28591);
-            byte[] characters = iso.GetBytes(pXmlString);
-            return characters;
+            return iso.GetBytes(pXmlString);
         }
 
         /// <summary>
@@ -126,8 +122,7 @@ namespace TalvaTro
         {
             List<T> templist = new List<T>(array);
             templist.RemoveAt(idx);
-            T[] prependArray = templist.ToArray();
-            return prependArray;
+            return templist.ToArray();
         }
         
         /// <summary>
@@ -137,8 +132,7 @@ namespace TalvaTro
         {
             List<T> templist = new List<T>(array);
             templist.Insert(idx, t);
-            T[] prependArray = templist.ToArray();
-            return prependArray;
+            return templist.ToArray();
         }
         
         /// <summary>
@@ -244,8 +238,7 @@ namespace TalvaTro
 
             UInt64 upper = ((UInt64)m_ProductID) << 54;
             UInt64 hash = ((UInt64)GetHash22(m_SerialNumber)) << 44;
-            UInt64 result = upper | hash | m_LastGuidIndex;
-            return result;
+            return upper | hash | m_LastGuidIndex;
         }
 
         /// <summary>
@@ -254,8 +247,7 @@ namespace TalvaTro
         public static string GetNextGuidStr()
         {
             UInt64 newGuid = RayUtils.GetNextGUID();
-            string guidStr = newGuid.ToString("X16");
-            return guidStr;
+            return newGuid.ToString("X16");
         }
 
         /// <summary>
@@ -542,15 +534,11 @@ namespace TalvaTro
 
         public static double TrackPointLatitude(int north)
         {
-            double northDeg = phi_iterate_merc(WGS84, north / FSH_LAT_SCALE) * PI_DEG / Math.PI;
-
-            return northDeg;
+            return phi_iterate_merc(WGS84, north / FSH_LAT_SCALE) * PI_DEG / Math.PI;
         }
         public static double TrackPointLongitude(int east)
         {
-            double eastDeg = east / FSH_LON_SCALE * PI_DEG;
-
-            return eastDeg;
+            return east / FSH_LON_SCALE * PI_DEG;
         }
 
         private struct Ellipsoid
