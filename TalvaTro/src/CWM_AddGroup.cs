@@ -1,6 +1,3 @@
-using System;
-using System.ComponentModel;
-
 namespace TalvaTro
 {
 	public class CWM_AddGroup : CWM_GUIDAndSequenceNumber
@@ -10,14 +7,6 @@ namespace TalvaTro
 		}
 		public CWM_AddGroup(byte[] buffer, short length) : base(RayConst.ADD_GROUP, buffer, length)
 		{
-		}
-		internal static string GetExceptionMessage(Exception exception)
-		{
-			return exception.Message;
-		}
-		internal static object GetUserState(ProgressChangedEventArgs args)
-		{
-			return args.UserState;
 		}
 	}
 }

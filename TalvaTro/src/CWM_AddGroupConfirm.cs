@@ -1,5 +1,3 @@
-using System;
-
 namespace TalvaTro
 {
 	public class CWM_AddGroupConfirm : CWM_Confirm
@@ -9,10 +7,6 @@ namespace TalvaTro
 		}
 		public CWM_AddGroupConfirm(byte[] buffer, short length) : base(RayConst.ADD_GROUP_CONFIRM, buffer, length)
 		{
-		}
-		internal static void ReverseArray(Array array)
-		{
-			Array.Reverse(array);
 		}
 	}
 }

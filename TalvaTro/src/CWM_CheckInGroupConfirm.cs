@@ -8,9 +8,5 @@ namespace TalvaTro
 		public CWM_CheckInGroupConfirm(byte[] buffer, short length) : base(RayConst.CHECK_IN_GROUP_CONFIRM, buffer, length)
 		{
 		}
-		internal static string Replace(string text, string oldValue, string newValue)
-		{
-			return text.Replace(oldValue, newValue);
-		}
 	}
 }

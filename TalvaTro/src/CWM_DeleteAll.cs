@@ -1,6 +1,3 @@
-using System.Globalization;
-using System.Net.Sockets;
-
 namespace TalvaTro
 {
 	public class CWM_DeleteAll : CWM_SequenceNumber
@@ -10,14 +7,6 @@ namespace TalvaTro
 		}
 		public CWM_DeleteAll(byte[] buffer, short length) : base(RayConst.DELETE_ALL, buffer, length)
 		{
-		}
-		internal static int Receive(Socket socket, byte[] buffer, int offset, int size, SocketFlags socketFlags)
-		{
-			return socket.Receive(buffer, offset, size, socketFlags);
-		}
-		internal static NumberFormatInfo GetNumberFormat(CultureInfo culture)
-		{
-			return culture.NumberFormat;
 		}
 	}
 }

@@ -1,5 +1,3 @@
-using System;
-
 namespace TalvaTro
 {
 	public class CWM_DeleteGroupByGUID : CWM_GUIDAndSequenceNumber
@@ -9,10 +7,6 @@ namespace TalvaTro
 		}
 		public CWM_DeleteGroupByGUID(byte[] buffer, short length) : base(RayConst.DELETE_GROUP_BY_GUID, buffer, length)
 		{
-		}
-		internal static byte[] GetUInt16Bytes(ushort value)
-		{
-			return BitConverter.GetBytes(value);
 		}
 	}
 }

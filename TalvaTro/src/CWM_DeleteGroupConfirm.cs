@@ -1,5 +1,3 @@
-using System.ComponentModel;
-
 namespace TalvaTro
 {
 	public class CWM_DeleteGroupConfirm : CWM_Confirm
@@ -9,14 +7,6 @@ namespace TalvaTro
 		}
 		public CWM_DeleteGroupConfirm(byte[] buffer, short length) : base(RayConst.DELETE_GROUP_CONFIRM, buffer, length)
 		{
-		}
-		internal static string Concat(string first, string second, string third)
-		{
-			return first + second + third;
-		}
-		internal static bool IsWorkerBusy(BackgroundWorker worker)
-		{
-			return worker.IsBusy;
 		}
 	}
 }

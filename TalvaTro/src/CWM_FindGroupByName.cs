@@ -1,5 +1,3 @@
-using System;
-
 namespace TalvaTro
 {
 	public class CWM_FindGroupByName : CWM_Name
@@ -9,10 +7,6 @@ namespace TalvaTro
 		}
 		public CWM_FindGroupByName(byte[] buffer, short length) : base(RayConst.FIND_GROUP_BY_NAME, buffer, length)
 		{
-		}
-		internal static byte[] GetUInt64Bytes(ulong value)
-		{
-			return BitConverter.GetBytes(value);
 		}
 	}
 }

@@ -1,5 +1,3 @@
-using System.Net.NetworkInformation;
-
 namespace TalvaTro
 {
 	public class CWM_FindGroupByNameConfirm : CWM_FindByNameConfirm
@@ -9,10 +7,6 @@ namespace TalvaTro
 		}
 		public CWM_FindGroupByNameConfirm(byte[] buffer, short length) : base(RayConst.FIND_GROUP_BY_NAME_CONFIRM, buffer, length)
 		{
-		}
-		internal static UnicastIPAddressInformationCollection GetUnicastAddresses(IPInterfaceProperties properties)
-		{
-			return properties.UnicastAddresses;
 		}
 	}
 }

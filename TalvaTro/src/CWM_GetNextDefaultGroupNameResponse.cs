@@ -1,5 +1,3 @@
-using System;
-
 namespace TalvaTro
 {
 	public class CWM_GetNextDefaultGroupNameResponse : CWM_Name
@@ -9,10 +7,6 @@ namespace TalvaTro
 		}
 		public CWM_GetNextDefaultGroupNameResponse(byte[] buffer, short length) : base(RayConst.GET_NEXT_DEFAULT_GROUP_NAME_RESPONSE, buffer, length)
 		{
-		}
-		internal static double SquareRoot(double value)
-		{
-			return Math.Sqrt(value);
 		}
 	}
 }

@@ -1,5 +1,3 @@
-using System.Threading;
-
 namespace TalvaTro
 {
 	public class CWM_GetTotalNumberOfGroups : CWM_SequenceNumber
@@ -9,10 +7,6 @@ namespace TalvaTro
 		}
 		public CWM_GetTotalNumberOfGroups(byte[] buffer, short length) : base(RayConst.GET_TOTAL_NUMBER_OF_GROUPS, buffer, length)
 		{
-		}
-		internal static void Sleep(int milliseconds)
-		{
-			Thread.Sleep(milliseconds);
 		}
 	}
 }

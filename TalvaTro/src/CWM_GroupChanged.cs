@@ -1,5 +1,3 @@
-using System;
-
 namespace TalvaTro
 {
 	public class CWM_GroupChanged : CWM_ItemChanged
@@ -9,10 +7,6 @@ namespace TalvaTro
 		}
 		public CWM_GroupChanged(byte[] buffer, short length) : base(RayConst.GROUP_CHANGED, buffer, length)
 		{
-		}
-		internal static int GetTickCount()
-		{
-			return Environment.TickCount;
 		}
 	}
 }

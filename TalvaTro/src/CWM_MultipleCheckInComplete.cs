@@ -1,5 +1,3 @@
-using System.Globalization;
-
 namespace TalvaTro
 {
 	public class CWM_MultipleCheckInComplete : CWM_NoProperty
@@ -9,10 +7,6 @@ namespace TalvaTro
 		}
 		public CWM_MultipleCheckInComplete(byte[] buffer, short length) : base(RayConst.MULTIPLE_CHECK_IN_COMPLETE, buffer, length)
 		{
-		}
-		internal static CultureInfo GetCurrentCulture()
-		{
-			return CultureInfo.CurrentCulture;
 		}
 	}
 }

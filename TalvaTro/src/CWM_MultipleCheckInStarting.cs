@@ -1,5 +1,3 @@
-using System.Net.Sockets;
-
 namespace TalvaTro
 {
 	public class CWM_MultipleCheckInStarting : CWM_NoProperty
@@ -9,10 +7,6 @@ namespace TalvaTro
 		}
 		public CWM_MultipleCheckInStarting(byte[] buffer, short length) : base(RayConst.MULTIPLE_CHECK_IN_STARTING, buffer, length)
 		{
-		}
-		internal static void SetSendTimeout(Socket socket, int timeout)
-		{
-			socket.SendTimeout = timeout;
 		}
 	}
 }

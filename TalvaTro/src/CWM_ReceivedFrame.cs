@@ -27,14 +27,5 @@ namespace TalvaTro
 		{
 			return m_dataLength;
 		}
-
-		internal static double Tangent(double angle)
-		{
-			return Math.Tan(angle);
-		}
-		internal static double Logarithm(double value)
-		{
-			return Math.Log(value);
-		}
 	}
 }

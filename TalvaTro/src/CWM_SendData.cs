@@ -42,8 +42,8 @@ namespace TalvaTro
 		{
 			MemoryStream memoryStream = new MemoryStream();
 			byte[] array = base.Buffer();
-			CWM_GetSortedGroupListConfirm.WriteToStream(memoryStream, array, 0, array.Length);
-			CWM_GetSortedGroupListConfirm.WriteToStream(memoryStream, CWM_GetSortedGroupListConfirm.GetUInt32Bytes(m_currentDataLength), 0, 4);
+			memoryStream.Write(array, 0, array.Length);
+			memoryStream.Write(BitConverter.GetBytes(m_currentDataLength), 0, 4);
 			memoryStream.Write(m_data, 0, (int)m_currentDataLength);
 			return memoryStream.ToArray();
 		}
