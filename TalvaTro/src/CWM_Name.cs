@@ -20,9 +20,9 @@ namespace TalvaTro
         public CWM_Name(uint messageID, byte[] buffer, short length)
             : base(messageID, buffer, length)
         {
-            int num = length - 8;
-            num = ((num <= RayConst.MAX_NAME_LENGTH) ? num : RayConst.MAX_NAME_LENGTH);
-            Array.Copy(buffer, 8, m_name, 0, num);
+            int nameLength = length - 8;
+            nameLength = ((nameLength <= RayConst.MAX_NAME_LENGTH) ? nameLength : RayConst.MAX_NAME_LENGTH);
+            Array.Copy(buffer, 8, m_name, 0, nameLength);
         }
 
         public byte[] Name

@@ -41,8 +41,8 @@ namespace TalvaTro
 		public byte[] Buffer()
 		{
 			MemoryStream memoryStream = new MemoryStream();
-			byte[] array = base.Buffer();
-			memoryStream.Write(array, 0, array.Length);
+			byte[] buffer = base.Buffer();
+			memoryStream.Write(buffer, 0, buffer.Length);
 			memoryStream.Write(BitConverter.GetBytes(m_currentDataLength), 0, 4);
 			memoryStream.Write(m_data, 0, (int)m_currentDataLength);
 			return memoryStream.ToArray();
@@ -58,16 +58,16 @@ namespace TalvaTro
 		}
 		public bool AddData(byte[] data, uint dataLength)
 		{
-			bool flag;
+			bool noRoom;
 			if (m_data == null)
 			{
-				flag = true;
+				noRoom = true;
 			}
 			else
 			{
-				flag = !IsThereSpaceForMoreData(dataLength);
+				noRoom = !IsThereSpaceForMoreData(dataLength);
 			}
-			if (flag)
+			if (noRoom)
 			{
 				return false;
 			}

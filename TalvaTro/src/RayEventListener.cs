@@ -174,18 +174,18 @@ namespace TalvaTro
         /// <param name="size">How many bytes are received</param>
         public static void Receive(Socket socket, byte[] buffer, int offset, int size)
         {
-            int num = 0;
+            int receivedTotal = 0;
             do
             {
                 try
                 {
-                    int received = socket.Receive(buffer, offset + num, size - num, SocketFlags.None);
+                    int received = socket.Receive(buffer, offset + receivedTotal, size - receivedTotal, SocketFlags.None);
                     if ((received == 0) && (size > 0))
                     {
                         // the remote service has closed the connection
                         throw new SocketException((int)SocketError.ConnectionReset);
                     }
-                    num += received;
+                    receivedTotal += received;
                 }
                 catch (SocketException exception)
                 {
@@ -196,7 +196,7 @@ namespace TalvaTro
                     Thread.Sleep(0);
                 }
             }
-            while (num < size);
+            while (receivedTotal < size);
         }
 
         /// <summary>

@@ -48,24 +48,24 @@ namespace TalvaTro
 
             UInt32 retVal = RayExchange.CWM_ERROR_INTERNAL;
             System.Net.Sockets.Socket s = rayEventW.RayClient;
-            byte[] cwm_GUIDSequenceNumberAndUserIDBuffer;
-            CWM_GUIDSequenceNumberAndUserID CWM_GUIDSequenceNumberAndUserID =
+            byte[] checkInRayObjectBuffer;
+            CWM_GUIDSequenceNumberAndUserID checkInRayObject =
                 new CWM_GUIDSequenceNumberAndUserID(CheckInRayObjectByGUIDMessageType(rayObject.RayObjectType));
-            CWM_GUIDSequenceNumberAndUserID.SequenceNumber = RayUtils.GetNextSequenceNumber();
-            CWM_GUIDSequenceNumberAndUserID.GUID = rayObject.RayGuid;
-            CWM_GUIDSequenceNumberAndUserID.UserID = userID;
-            cwm_GUIDSequenceNumberAndUserIDBuffer = CWM_GUIDSequenceNumberAndUserID.Buffer();
+            checkInRayObject.SequenceNumber = RayUtils.GetNextSequenceNumber();
+            checkInRayObject.GUID = rayObject.RayGuid;
+            checkInRayObject.UserID = userID;
+            checkInRayObjectBuffer = checkInRayObject.Buffer();
             CWM_StartTransaction cwm_StartTransaction = new CWM_StartTransaction();
             cwm_StartTransaction.FLOB = GetRayObjectFLOBType(rayObject.RayObjectType);
-            cwm_StartTransaction.GUID = CWM_GUIDSequenceNumberAndUserID.GUID;
-            cwm_StartTransaction.SequenceNumber = CWM_GUIDSequenceNumberAndUserID.SequenceNumber;
+            cwm_StartTransaction.GUID = checkInRayObject.GUID;
+            cwm_StartTransaction.SequenceNumber = checkInRayObject.SequenceNumber;
             byte[] cwm_StartTransactionBuffer = cwm_StartTransaction.Buffer();
             CWM_SendDataRayObject cwm_SendDataRayObject = new CWM_SendDataRayObject(rayObject);
-            cwm_SendDataRayObject.SequenceNumber = CWM_GUIDSequenceNumberAndUserID.SequenceNumber;
+            cwm_SendDataRayObject.SequenceNumber = checkInRayObject.SequenceNumber;
             List<byte[]> cwm_SendDataRayObjectPDUList = cwm_SendDataRayObject.Split(MaxFrameSize);
             CWM_EndTransaction cwm_EndTransaction = new CWM_EndTransaction();
-            cwm_EndTransaction.SequenceNumber = CWM_GUIDSequenceNumberAndUserID.SequenceNumber;
-            cwm_EndTransaction.GUID = CWM_GUIDSequenceNumberAndUserID.GUID;
+            cwm_EndTransaction.SequenceNumber = checkInRayObject.SequenceNumber;
+            cwm_EndTransaction.GUID = checkInRayObject.GUID;
             byte[] cwm_EndTransactionBuffer = cwm_EndTransaction.Buffer();
             byte[] pdu = null;
             try
@@ -79,8 +79,8 @@ namespace TalvaTro
                     {
                         // Send the data down the network, each buffer
                         // preceded by its length
-                        n.Write(BitConverter.GetBytes((UInt16)cwm_GUIDSequenceNumberAndUserIDBuffer.Length), 0, 2);
-                        n.Write(cwm_GUIDSequenceNumberAndUserIDBuffer, 0, cwm_GUIDSequenceNumberAndUserIDBuffer.Length);
+                        n.Write(BitConverter.GetBytes((UInt16)checkInRayObjectBuffer.Length), 0, 2);
+                        n.Write(checkInRayObjectBuffer, 0, checkInRayObjectBuffer.Length);
                         n.Write(BitConverter.GetBytes((UInt16)cwm_StartTransactionBuffer.Length), 0, 2);
                         n.Write(cwm_StartTransactionBuffer, 0, cwm_StartTransactionBuffer.Length);
                         for (int i = 0; i < cwm_SendDataRayObjectPDUList.Count; i++)
@@ -95,7 +95,7 @@ namespace TalvaTro
                         UInt32 confirmMessageType = CheckInRayObjectByGUIDConfirmMessageType(rayObject.RayObjectType);
                         UInt16 pduSequenceNumberMinWord;
                         WaitForResponseResult result = WaitForResponse(confirmMessageType,
-                                                                         CWM_GUIDSequenceNumberAndUserID.SequenceNumber,
+                                                                         checkInRayObject.SequenceNumber,
                                                                          out pdu,
                                                                          out pduSequenceNumberMinWord);
                         if (result == WaitForResponseResult.Success)
