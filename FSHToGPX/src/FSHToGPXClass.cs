@@ -61,7 +61,7 @@ namespace FSHToGPX
         private const int Name_Max = 16;
         private const int Comment_Max = 32;
 
-        private const byte _FF = (byte)0xFF;
+        private const byte Archive_BlankByte = 0xFF;
 
         private const double GR = 57.29577951308;
         private const double KC = 1.0067642927;
@@ -866,21 +866,21 @@ namespace FSHToGPX
                 }
 
                 long p = ms.Length;
-                long x = 65536 - (ms.Position - 16) % 65536 + 12;
+                long x = Archive_Marker_Every - (ms.Position - 16) % Archive_Marker_Every + 12;
 
                 for (int i = 0; i < x; ++i)
                 {
-                    ms.WriteByte(0xFF);
+                    ms.WriteByte(Archive_BlankByte);
                 }
 
                 // Fill the remaining blocks, each starting with a Flob marker
-                long blocks = 16 - (ms.Position - 16) / 65536;
+                long blocks = 16 - (ms.Position - 16) / Archive_Marker_Every;
                 for (int i = 0; i < blocks; ++i)
                 {
                     WriteFSHFlobMarker(ms);
                     for (int j = 0; j < 65522; ++j)
                     {  
-                        ms.WriteByte(0xFF); 
+                        ms.WriteByte(Archive_BlankByte); 
                     }
                 }
             }
@@ -892,13 +892,13 @@ namespace FSHToGPX
 
         private static void WriteFSHStream(Stream sr, byte[] buf, int len)
         {
-            long start = 65536 - ((sr.Position - 16) % 65536);
+            long start = Archive_Marker_Every - ((sr.Position - 16) % Archive_Marker_Every);
             if (start < len)
             {
                 // object does not fit in the current block: pad and start a new one
                 for (int i = 0; i < start; ++i)
                 {
-                    sr.WriteByte(_FF);
+                    sr.WriteByte(Archive_BlankByte);
                 }
                 WriteFSHFlobMarker(sr);
             }
@@ -915,7 +915,7 @@ namespace FSHToGPX
         {
             sw.Write(Encoding.ASCII.GetBytes(Archive_Marker), 0, Archive_Marker.Length);
             sw.WriteByte(0xfc);
-            sw.WriteByte(_FF);
+            sw.WriteByte(Archive_BlankByte);
         }
 
         /// <summary>
@@ -926,7 +926,7 @@ namespace FSHToGPX
         {
             sw.Write(Encoding.ASCII.GetBytes(Archive_Marker), 0, Archive_Marker.Length);
             sw.WriteByte(0xfe);
-            sw.WriteByte(_FF);
+            sw.WriteByte(Archive_BlankByte);
         }
     }
 }
