@@ -14,37 +14,37 @@ namespace TalvaTro
         /// <param name="e"></param>
         void rayEvent_ProgressChanged(object sender, System.ComponentModel.ProgressChangedEventArgs e)
         {
-            CWM_ReceivedFrame fs = null;
+            CWM_ReceivedFrame frame = null;
             if (e.UserState != null && e.UserState is CWM_ReceivedFrame)
-                fs = (CWM_ReceivedFrame)e.UserState;
+                frame = (CWM_ReceivedFrame)e.UserState;
 
             CEventStruct arg = new CEventStruct(CEventType.Unknown, CEventCode.Unknown, 0, string.Empty);
-            if (fs != null)
+            if (frame != null)
             {
-                UInt32 msgId = fs.MessageId;
-                byte[] nm = fs.GetData();
-                Int16 msgLen = (Int16)fs.GetDataLength();
+                UInt32 msgId = frame.MessageId;
+                byte[] data = frame.GetData();
+                Int16 msgLen = (Int16)frame.GetDataLength();
 
                 CEventType evt = CEventType.Unknown;
                 CEventCode evc = CEventCode.Unknown;
                 UInt64 guid = 0;
                 string name = string.Empty;
 
-                CWM_Event wptEvent = null;
+                CWM_Event itemEvent = null;
                 CWM_ItemChanged itemChanged = null;
 
                 switch (msgId)
                 {
                     case RayConst.WAYPOINT_EVENT:
-                        wptEvent = new CWM_Event(msgId, nm, msgLen);
-                        if (wptEvent.IsValid)
+                        itemEvent = new CWM_Event(msgId, data, msgLen);
+                        if (itemEvent.IsValid)
                         {
                             evt = CEventType.WptEvent;
                         }
                         break;
 
                     case RayConst.WAYPOINT_CHANGED:
-                        itemChanged = new CWM_ItemChanged(msgId, nm, msgLen);
+                        itemChanged = new CWM_ItemChanged(msgId, data, msgLen);
                         guid = itemChanged.GUID;
                         if (itemChanged.IsValid)
                         {
@@ -53,15 +53,15 @@ namespace TalvaTro
                         break;
 
                     case RayConst.ROUTE_EVENT:
-                        wptEvent = new CWM_Event(msgId, nm, msgLen);
-                        if (wptEvent.IsValid)
+                        itemEvent = new CWM_Event(msgId, data, msgLen);
+                        if (itemEvent.IsValid)
                         {
                             evt = CEventType.RteEvent;
                         }
                         break;
 
                     case RayConst.ROUTE_CHANGED:
-                        itemChanged = new CWM_ItemChanged(msgId, nm, msgLen);
+                        itemChanged = new CWM_ItemChanged(msgId, data, msgLen);
                         guid = itemChanged.GUID;
                         if (itemChanged.IsValid)
                         {
@@ -70,15 +70,15 @@ namespace TalvaTro
                         break;
 
                     case RayConst.GROUP_EVENT:
-                        wptEvent = new CWM_Event(msgId, nm, msgLen);
-                        if (wptEvent.IsValid)
+                        itemEvent = new CWM_Event(msgId, data, msgLen);
+                        if (itemEvent.IsValid)
                         {
                             evt = CEventType.GrpEvent;
                         }
                         break;
 
                     case RayConst.GROUP_CHANGED:
-                        itemChanged = new CWM_ItemChanged(msgId, nm, msgLen);
+                        itemChanged = new CWM_ItemChanged(msgId, data, msgLen);
                         guid = itemChanged.GUID;
                         if (itemChanged.IsValid)
                         {
@@ -87,20 +87,20 @@ namespace TalvaTro
                         break;
                 }
 
-                if (wptEvent != null)
+                if (itemEvent != null)
                 {
-                    if (wptEvent.IsValid)
+                    if (itemEvent.IsValid)
                     {
-                        switch (wptEvent.Event)
+                        switch (itemEvent.Event)
                         {
-                            case 0 :
+                            case RayConst.WAYPOINT_EVENT_MULTIPLE_CHECK_IN_STARTING :
                                 evc = CEventCode.MCheckOut;
                                 break;
-                            case 1 :
+                            case RayConst.WAYPOINT_EVENT_MULTIPLE_CHECK_IN_COMPLETE :
                                 evc = CEventCode.MCheckIn;
                                 break;
                             default :
-                                name = wptEvent.Event.ToString();
+                                name = itemEvent.Event.ToString();
                                 break;
                         }
                     }
@@ -115,19 +115,19 @@ namespace TalvaTro
                     {
                         switch (itemChanged.ChangeState)
                         {
-                            case 0 :
+                            case RayConst.CHANGE_STATE_NEW:
                                 evc = CEventCode.Added;
                                 break;
-                            case 1:
+                            case RayConst.CHANGE_STATE_DELETED:
                                 evc = CEventCode.Deleted;
                                 break;
-                            case 2:
+                            case RayConst.CHANGE_STATE_CHANGED:
                                 evc = CEventCode.Modified;
                                 break;
-                            case 3:
+                            case RayConst.CHANGE_STATE_UNLOCKED:
                                 evc = CEventCode.Unlocked;
                                 break;
-                            case 4:
+                            case RayConst.CHANGE_STATE_NEW_ROUTE:
                                 evc = CEventCode.InRoute;
                                 break;
                             default:
