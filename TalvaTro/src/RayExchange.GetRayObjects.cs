@@ -122,11 +122,11 @@ namespace TalvaTro
 					}
 					else if (waitResult == WaitForResponseResult.Success)
 					{
-						CWM_SendData msgSendDataTEST = new CWM_SendData(readBuf, (short)readByteCount);
-						if (msgSendDataTEST.IsValid == true)
+						CWM_SendData msgSendDataReceived = new CWM_SendData(readBuf, (short)readByteCount);
+						if (msgSendDataReceived.IsValid == true)
 						{
 							// All data shall be in the same stream
-							msgSendData.AddData(msgSendDataTEST.GetData(), msgSendDataTEST.GetDataLength());
+							msgSendData.AddData(msgSendDataReceived.GetData(), msgSendDataReceived.GetDataLength());
 						}
 						else
 							errorOccural = true;
@@ -294,11 +294,11 @@ namespace TalvaTro
 					}
 					else if (waitResult == WaitForResponseResult.Success)
 					{
-						CWM_SendData msgSendDataTEST = new CWM_SendData(readBuf, (short)readByteCount);
-						if (msgSendDataTEST.IsValid == true)
+						CWM_SendData msgSendDataReceived = new CWM_SendData(readBuf, (short)readByteCount);
+						if (msgSendDataReceived.IsValid == true)
 						{
 							// All data shall be in the same stream
-							msgSendData.AddData(msgSendDataTEST.GetData(), msgSendDataTEST.GetDataLength());
+							msgSendData.AddData(msgSendDataReceived.GetData(), msgSendDataReceived.GetDataLength());
 						}
 						else
 							errorOccural = true;

@@ -250,7 +250,7 @@ namespace TalvaTro
             return flobTypeResult;
         }
 
-        private uint GetTotalNumberOfRayObjectsMessagetType(CRayObjectType rayObjectType)
+        private uint GetTotalNumberOfRayObjectsMessageType(CRayObjectType rayObjectType)
         {
 
             uint messageTypeResult = 0;
@@ -272,7 +272,7 @@ namespace TalvaTro
             return messageTypeResult;
         }
 
-        private uint GetTotalNumberOfRayObjectsConfirmMessagetType(CRayObjectType rayObjectType)
+        private uint GetTotalNumberOfRayObjectsConfirmMessageType(CRayObjectType rayObjectType)
         {
 
             uint messageTypeResult = 0;
@@ -312,7 +312,7 @@ namespace TalvaTro
             //
             // Send request and get response
             //
-            CWM_SequenceNumber request = new CWM_SequenceNumber(GetTotalNumberOfRayObjectsMessagetType(rayObjectType));
+            CWM_SequenceNumber request = new CWM_SequenceNumber(GetTotalNumberOfRayObjectsMessageType(rayObjectType));
             request.SequenceNumber = RayUtils.GetNextSequenceNumber();
             byte[] buffer = request.Buffer();
 
@@ -329,7 +329,7 @@ namespace TalvaTro
                         dataStream.Write(BitConverter.GetBytes(buffer.Length), 0, 2);
                         dataStream.Write(buffer, 0, buffer.Length);
 
-                        uint responsePayloadType = GetTotalNumberOfRayObjectsConfirmMessagetType(rayObjectType);
+                        uint responsePayloadType = GetTotalNumberOfRayObjectsConfirmMessageType(rayObjectType);
 
                         WaitForResponseResult waitResult = WaitForResponse(
                             responsePayloadType, request.SequenceNumber, out response, out responseLength);
