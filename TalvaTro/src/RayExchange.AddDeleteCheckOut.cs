@@ -457,11 +457,7 @@ namespace TalvaTro
         }
         public uint CheckOutRayObjectByGUID(ulong rayGUID, CRayObjectType rayObjectType, out CRayObject rayObject, bool keepConnected)
         {
-            uint errorStatus = 0;
-
-            errorStatus = CheckOutRayObjectByGUID(UserID, rayGUID, rayObjectType, out rayObject);
-
-            return errorStatus;
+            return CheckOutRayObjectByGUID(UserID, rayGUID, rayObjectType, out rayObject);
         }
         private uint CheckInRayObjectByGUIDMessageType(CRayObjectType rayObjectType)
         {

@@ -254,9 +254,8 @@ namespace TalvaTro
 
         public UInt32 DeleteGroupByGUID(String guid)
         {
-            UInt32 retVal = DeleteRayObjectByGUID(CRayObjectType.Group,
+            return DeleteRayObjectByGUID(CRayObjectType.Group,
                             UInt64.Parse(guid, NumberStyles.HexNumber));
-            return retVal;
         }
 
         public UInt32 AddNewGroup(String guid, String name)
@@ -278,10 +277,8 @@ namespace TalvaTro
         {
             // This function empties or clears the contents of a group without changing
             // the name or guid.
-            System.Text.ASCIIEncoding cwm_encoding;
             UInt32 retVal = CWM_ERROR_INTERNAL;
             CRayObject rayObject = null;
-            cwm_encoding = new System.Text.ASCIIEncoding();
             UInt64 rayGuid = UInt64.Parse(guid, NumberStyles.HexNumber);
             retVal = CheckOutRayObjectByGUID(rayGuid, CRayObjectType.Group, out rayObject, true);
 
