@@ -105,13 +105,40 @@ namespace Tests
         public void WriteFshStartsANewBlockForAnObjectThatDoesNotFit()
         {
             string fsh = Path.GetTempFileName();
-            var wpts = Enumerable.Range(1, 1200).Select(i => Archive.Waypoint((ulong)i, "W" + i, 50, 1, new string('c', 20))).ToList();
+            var wpts = Enumerable.Range(1, 1200).Select(i => Archive.Waypoint((ulong)i, "W" + i, 50, 1, new string('c', 24))).ToList();
             FSHToGPXClass.WriteFSH(fsh, wpts, null, null);
             byte[] bytes = File.ReadAllBytes(fsh);
             Assert.Equal(16 + 16 * 65536 + 12, bytes.Length);
             Assert.Equal("RAYFLOB1", System.Text.Encoding.ASCII.GetString(bytes, 16 + 65536, 8));
+            Assert.Equal(8, bytes.Take(16 + 65536).Reverse().TakeWhile(b => b == 0xFF).Count()); // the pad before the marker is shorter than a header
             FSHToGPXClass.ReadFSHFile(fsh, out List<CFileWaypoint> read, out List<CFileRoute> rtes, out List<CFileGroup> grps);
             Assert.Equal(wpts.Select(w => w.RayGuid), read.Select(w => w.RayGuid));
+        }
+
+        [Fact]
+        public void ReadFshFileStepsPastWhatItCannotReadAndEndsAtATruncatedEnd()
+        {
+            CWaypoint edge = Archive.Waypoint(0x14, "EDGE", 50.0039679, -1.25); // its record starts with FF FF, like a blank header
+            string fsh = Archive.Write(Archive.Record(edge.RayGuid, CFileRayObjectType.Waypoint, Archive.File(edge).Buffer()),
+                Archive.Record(Alone.RayGuid, CFileRayObjectType.Waypoint, Archive.File(Alone).Buffer()),
+                Archive.Record(0x15, CFileRayObjectType.Waypoint, new byte[40000]), // longer than the read buffer
+                Archive.Record(Member.RayGuid, CFileRayObjectType.Waypoint, Archive.File(Member).Buffer()),
+                Archive.Record(0x21, CFileRayObjectType.Group, new byte[] { 0, 0, 100, 0, 0 }), // odd length, fails to parse
+                Archive.Record(OnRoute.RayGuid, CFileRayObjectType.Waypoint, Archive.File(OnRoute).Buffer()));
+            byte[] bytes = File.ReadAllBytes(fsh);
+            File.WriteAllBytes(fsh, bytes.Take(bytes.Length - 64).ToArray()); // no blank header at the end
+            List<CFileWaypoint> wpts = null, wpts4 = null;
+            List<CFileGroup> grps = null;
+            var read = new System.Threading.Thread(() =>
+            {
+                FSHToGPXClass.ReadFSHFile(fsh, out wpts, out List<CFileRoute> rtes, out grps);
+                FSHToGPXClass.ReadFSHFile(fsh, out wpts4, out rtes, out grps, out List<CFileTrack> trks);
+            }) { IsBackground = true };
+            read.Start();
+            Assert.True(read.Join(10000), "the reader does not stop at the end of the file");
+            Assert.Equal(new ulong[] { 0x14, 0x11, 0x12, 0x13 }, wpts.Select(w => w.RayGuid));
+            Assert.Equal(new ulong[] { 0x14, 0x11, 0x12, 0x13 }, wpts4.Select(w => w.RayGuid));
+            Assert.Empty(grps);
         }
 
         [Fact]

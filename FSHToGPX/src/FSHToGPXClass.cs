@@ -468,6 +468,7 @@ namespace FSHToGPX
                 {
                     byte[] buf = new byte[32768];
                     int ret = -1;
+                    long next = 0;
                     bool bbFound = false;
                     waypointList = new List<CFileWaypoint>();
                     routeList = new List<CFileRoute>();
@@ -482,6 +483,8 @@ namespace FSHToGPX
                                 if (objHeader.FlobLen < 65535)
                                 {
                                     bbFound = false;
+                                    // the next header follows the object and its pad byte
+                                    next = sr.BaseStream.Position + objHeader.FlobLen + objHeader.FlobLen % 2;
                                     ret = sr.BaseStream.Read(buf, 0, (int)objHeader.FlobLen);
                                     if (ret == objHeader.FlobLen)
                                     {
@@ -516,10 +519,19 @@ namespace FSHToGPX
                                     bbFound = true;
                                 }
                             }
+                            else
+                            {
+                                // the file ends without a blank header
+                                break;
+                            }
                         }
-                        catch { }
+                        catch
+                        {
+                            // an object too long for the buffer or that fails to parse is skipped
+                            sr.BaseStream.Position = next;
+                        }
                     }
-                    while (!IsRayFileEOF(buf, sr.BaseStream));
+                    while (!bbFound || !IsRayFileEOF(buf, sr.BaseStream));
                 }
             }
         }
@@ -542,6 +554,7 @@ namespace FSHToGPX
                 {
                     byte[] buf = new byte[32768];
                     int ret = -1;
+                    long next = 0;
                     bool bbFound = false;
                     waypointList = new List<CFileWaypoint>();
                     routeList = new List<CFileRoute>();
@@ -558,6 +571,8 @@ namespace FSHToGPX
                                 if (objHeader.FlobLen < 65535)
                                 {
                                     bbFound = false;
+                                    // the next header follows the object and its pad byte
+                                    next = sr.BaseStream.Position + objHeader.FlobLen + objHeader.FlobLen % 2;
                                     ret = sr.BaseStream.Read(buf, 0, (int)objHeader.FlobLen);
                                     if (ret == objHeader.FlobLen)
                                     {
@@ -595,10 +610,19 @@ namespace FSHToGPX
                                     bbFound = true;
                                 }
                             }
+                            else
+                            {
+                                // the file ends without a blank header
+                                break;
+                            }
                         }
-                        catch { }
+                        catch
+                        {
+                            // an object too long for the buffer or that fails to parse is skipped
+                            sr.BaseStream.Position = next;
+                        }
                     }
-                    while (!IsRayFileEOF(buf, sr.BaseStream));
+                    while (!bbFound || !IsRayFileEOF(buf, sr.BaseStream));
                 }
             }
 
@@ -686,6 +710,8 @@ namespace FSHToGPX
             bool pfResult = false;
             if (BitConverter.ToUInt16(buf, 0) == 0xffff)
             {
+                // a pad shorter than a header puts the FLOB marker inside the blank header just read
+                sr.Seek(2 - 14, SeekOrigin.Current);
                 if (!FindRayFileFLOBMarker(sr))
                     pfResult = true;
             }
