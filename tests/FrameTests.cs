@@ -48,6 +48,11 @@ namespace Tests
             Assert.Equal((int)guids.Size(), b.Length);
             Assert.Equal(BitConverter.GetBytes(0x61ul).Concat(BitConverter.GetBytes(0x62ul)), new CWM_SendData(b, (short)b.Length).GetData());
 
+            var name = new CWM_Name(RayConst.FIND_WAYPOINT_BY_NAME, RayConst.MAX_NAME_LENGTH) { SequenceNumber = 14, Name = System.Text.Encoding.ASCII.GetBytes("LONGER NAME") };
+            name.Name = System.Text.Encoding.ASCII.GetBytes("SHORT");
+            b = name.Buffer();
+            Assert.Equal("SHORT", RayUtils.Iso88591ByteArrayToString(new CWM_Name(RayConst.FIND_WAYPOINT_BY_NAME, b, (short)b.Length).Name).TrimEnd('\0'));
+
             byte[] device = new byte[54];
             device[0] = 2;
             System.Text.Encoding.ASCII.GetBytes("Cyvario MFD").CopyTo(device, 20);

@@ -138,11 +138,7 @@ namespace Tests
         {
             var service = new TcpListener(IPAddress.Loopback, 0);
             service.Start();
-            byte[] announce = new byte[28];
-            BitConverter.GetBytes((short)8).CopyTo(announce, 18);
-            new byte[] { 1, 0, 0, 127 }.CopyTo(announce, 20);
-            BitConverter.GetBytes(((IPEndPoint)service.LocalEndpoint).Port).CopyTo(announce, 24);
-            var listener = new RayEventListener(1000, 1000) { WptService = RayDiscoveryServiceHeader.CreateInstance(announce, RayConst.RayServiceMessageFormat.rsmfCTCPServiceInfo) };
+            var listener = new RayEventListener(1000, 1000) { WptService = Service(((IPEndPoint)service.LocalEndpoint).Port) };
             var ended = new ManualResetEventSlim();
             listener.RunWorkerCompleted += (s, e) => ended.Set();
             service.AcceptTcpClient().Close();
@@ -150,6 +146,77 @@ namespace Tests
             Assert.True(ended.Wait(5000), "the listener goes on reading a closed connection");
             listener.Close();
             service.Stop();
+        }
+
+        /// <summary>A waypoint service on 127.0.0.1 at the given TCP port, as discovery announces it.</summary>
+        static RayDiscoveryServiceHeader Service(int port)
+        {
+            byte[] announce = new byte[28];
+            BitConverter.GetBytes((short)8).CopyTo(announce, 18);
+            new byte[] { 1, 0, 0, 127 }.CopyTo(announce, 20);
+            BitConverter.GetBytes(port).CopyTo(announce, 24);
+            return RayDiscoveryServiceHeader.CreateInstance(announce, RayConst.RayServiceMessageFormat.rsmfCTCPServiceInfo);
+        }
+
+        [Fact]
+        public void EventListenerWithNoReceiveTimeoutWaitsForTheConfirm()
+        {
+            var mfd = new Mfd();
+            mfd.Start();
+            var listener = new RayEventListener(1000, -1) { WptService = Service(mfd.Port) }; // -1: never times out
+            try
+            {
+                Assert.False(listener.CreateEventWaypoint());
+                Assert.Equal(0, listener.GetTotalNumberOfRoutes());
+            }
+            finally
+            {
+                listener.Close();
+                mfd.Stop();
+            }
+        }
+
+        [Fact]
+        public void DiscoveryWorkerReadsOnlyTheDatagramAndEndsWhenCancelledOrWhenItCannotListen()
+        {
+            SynchronizationContext.SetSynchronizationContext(null);
+            RayConst.mIpAddress = IPAddress.Parse("239.255.77.1");
+            Connection.FreeDiscoveryPort();
+            var reports = new List<int>();
+            var ended = new ManualResetEventSlim();
+            Exception error = null;
+            var worker = new RayDiscoveryWorker { PreferableAddress = IPAddress.Loopback };
+            worker.ProgressChanged += (s, e) => { lock (reports) reports.Add(e.ProgressPercentage); };
+            worker.RunWorkerCompleted += (s, e) => { error = e.Error; ended.Set(); };
+            worker.RunWorkerAsync();
+            var port = new IPEndPoint(IPAddress.Loopback, RayConst.listenPort);
+            byte[] device = new byte[54];
+            device[0] = RayConst.RAY_DISCOVERY_DEVICE_MSG_ID2;
+            Func<int> devices = () => { lock (reports) return reports.Count(r => r == 1); };
+            using (var udp = new UdpClient())
+            {
+                Assert.True(SpinWait.SpinUntil(() => { udp.Send(device, device.Length, port); Thread.Sleep(100); return devices() > 0; }, 10000));
+                Thread.Sleep(300);
+                int seen = devices(), count;
+                lock (reports) count = reports.Count;
+                udp.Send(device, 1, port); // only the first byte of a device datagram
+                Assert.True(SpinWait.SpinUntil(() => { lock (reports) return reports.Count > count; }, 5000));
+                Thread.Sleep(200);
+                Assert.Equal(seen, devices());
+            }
+            worker.CancelAsync(); // and no datagram comes to wake it
+            Assert.True(ended.Wait(10000), "the worker goes on waiting for a datagram");
+
+            ended.Reset();
+            lock (reports) reports.Clear();
+            worker.PreferableAddress = null;
+            RayConst.mIpAddress = IPAddress.Loopback; // not a multicast group: the worker cannot join it
+            worker.RunWorkerAsync();
+            bool stopped = ended.Wait(10000);
+            RayConst.mIpAddress = IPAddress.Parse("239.255.77.1");
+            Assert.True(stopped);
+            Assert.Null(error);
+            Assert.True(SpinWait.SpinUntil(() => { lock (reports) return reports.Contains(-2); }, 5000));
         }
 
         [Fact]

@@ -37,6 +37,7 @@ namespace TalvaTro
                 {
                     throw new Exception("A Name cannot be greater than 16 chars");
                 }
+                Array.Clear(m_name, 0, m_name.Length);
                 Array.Copy(value, m_name, value.Length);
             }
         }

@@ -45,14 +45,17 @@ namespace TalvaTro
                     while (!CancellationPending)
                     {
                         runforever = true;
-                        udpSocket.Receive(buffer);
-                        bool received = buffer.Length != 0;
+                        // wake up now and then to see whether the worker is cancelled
+                        if (!udpSocket.Poll(RayExchange.ReceiveTimeout * 1000, SelectMode.SelectRead))
+                            continue;
+                        int length = udpSocket.Receive(buffer);
+                        bool received = length != 0;
                         if (received && (buffer[0] == RayConst.RAY_DISCOVERY_SERVICE_MSG_ID || buffer[0] == RayConst.RAY_DISCOVERY_DEVICE_MSG_ID1 || buffer[0] == RayConst.RAY_DISCOVERY_DEVICE_MSG_ID2))
                         {
                             if (buffer[0] == RayConst.RAY_DISCOVERY_DEVICE_MSG_ID1)
                             {
                                 // avoid v2 discovery in the same v1 version machines
-                                if (buffer.Length >= RayConst.RAY_DISCOVERY_DEVICE_HEADER_LEN && v2Tries++ > MaxV2Tries && !inDiscovery)
+                                if (length >= RayConst.RAY_DISCOVERY_DEVICE_HEADER_LEN && v2Tries++ > MaxV2Tries && !inDiscovery)
                                 {
                                     deviceHeader = RayDiscoveryDeviceHeader.CreateInstance(buffer);
                                     runforever = false;
@@ -61,7 +64,7 @@ namespace TalvaTro
                             }
                             else if (buffer[0] == RayConst.RAY_DISCOVERY_DEVICE_MSG_ID2)
                             {
-                                if (buffer.Length >= RayConst.RAY_DISCOVERY_DEVICE_HEADER_LEN)
+                                if (length >= RayConst.RAY_DISCOVERY_DEVICE_HEADER_LEN)
                                 {
                                     inDiscovery = true;
                                     deviceHeader = RayDiscoveryDeviceHeader.CreateInstance(buffer);
@@ -69,7 +72,7 @@ namespace TalvaTro
                                     ReportProgress(1, deviceHeader);
                                 }
                             }
-                            else if (buffer[8] == RayConst.RAY_DISCOVERY_WAYPOINT_SERVICE_ID && buffer.Length >= RayConst.RAY_DISCOVERY_SERVICE_HEADER_LEN)
+                            else if (buffer[8] == RayConst.RAY_DISCOVERY_WAYPOINT_SERVICE_ID && length >= RayConst.RAY_DISCOVERY_SERVICE_HEADER_LEN)
                             {
                                 serviceHeader = RayDiscoveryServiceHeader.CreateInstance(buffer, RayConst.RayServiceMessageFormat.rsmfCTCPServiceInfo);
                                 runforever = false;
@@ -89,7 +92,7 @@ namespace TalvaTro
             }
             catch (Exception exc)
             {
-                ReportProgress(-2, new Exception(exc.Message + " : " + "Preferable address = " + m_preferableAddress.ToString()));
+                ReportProgress(-2, new Exception(exc.Message + " : " + "Preferable address = " + intAddress.ToString()));
             }
             finally
             {

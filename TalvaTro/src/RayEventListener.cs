@@ -127,7 +127,7 @@ namespace TalvaTro
             this.m_rayClient.Send(BitConverter.GetBytes((ushort)buffer.Length));
             this.m_rayClient.Send(buffer);
             int startTime = Environment.TickCount;
-            while (Environment.TickCount < startTime + this.m_ReceiveTimeout)
+            while (this.m_ReceiveTimeout == -1 || Environment.TickCount - startTime < this.m_ReceiveTimeout)
             {
                 lock (this.m_locker)
                 {

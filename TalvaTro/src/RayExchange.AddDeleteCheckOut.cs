@@ -361,7 +361,7 @@ namespace TalvaTro
                                                         {
                                                             sendDataResult = WaitForResponse(RayConst.SEND_DATA, checkOutRayObject.SequenceNumber, out checkOutRayObjectConfirmBuffer, out errorCodeData);
 
-                                                            if ((sendDataResult != WaitForResponseResult.Unknown) || (sendDataResult != WaitForResponseResult.Timeout))
+                                                            if ((sendDataResult != WaitForResponseResult.Unknown) && (sendDataResult != WaitForResponseResult.Timeout))
                                                             {
                                                                 if (sendDataResult == WaitForResponseResult.Success)
                                                                 {
@@ -375,6 +375,7 @@ namespace TalvaTro
                                                                     else
                                                                     {
                                                                         receivedStartTransactionTimeout = true;
+                                                                        break;
                                                                     }
                                                                     continue;
                                                                 }

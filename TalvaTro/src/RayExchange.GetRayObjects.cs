@@ -116,7 +116,7 @@ namespace TalvaTro
 				while ((cwMessageEOSent == false) && (errorOccural == false))
 				{
 					waitResult = WaitForResponse(RayConst.SEND_DATA, msgStartSeq.SequenceNumber, out readBuf, out readByteCount);
-					if ((waitResult == WaitForResponseResult.Unknown) && (waitResult == WaitForResponseResult.Timeout))
+					if ((waitResult == WaitForResponseResult.Unknown) || (waitResult == WaitForResponseResult.Timeout))
 					{
 						errorOccural = true;
 					}
@@ -288,7 +288,7 @@ namespace TalvaTro
 				while ((cwMessageEOSent == false) && (errorOccural == false))
 				{
 					waitResult = WaitForResponse(RayConst.SEND_DATA, msgStartSeq.SequenceNumber, out readBuf, out readByteCount);
-					if ((waitResult == WaitForResponseResult.Unknown) && (waitResult == WaitForResponseResult.Timeout))
+					if ((waitResult == WaitForResponseResult.Unknown) || (waitResult == WaitForResponseResult.Timeout))
 					{
 						errorOccural = true;
 					}
