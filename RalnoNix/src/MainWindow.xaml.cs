@@ -103,6 +103,7 @@ namespace RalnoNix
             m_fsh = null;
 
             sendPropertyChanged("SaveEnabled");
+            sendPropertyChanged("CptFsh");
 
             OpenFileDialog ofd = new OpenFileDialog();
 
